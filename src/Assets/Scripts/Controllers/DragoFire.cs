@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class DragoFire : MonoBehaviour
+{
+    private void Start()
+    {
+    }
+
+    public void FireAttack(int type)
+    {
+    }
+}
