@@ -36,6 +36,7 @@ public class Game
 
     const int magic_change_tnt = 151;
     const int magic_change_bomb = 152;
+    public enum BoxState { MAGIC = 3 }
 
     public class BoxData
     {
@@ -1000,7 +1001,7 @@ public class Game
 
         if (fb_old.Data.GetInt("pumpkin") > 0)
         {
-            ShowText.PlayGatherPumpkinAnim(showTextWindow, fb_old);
+            ShowText.PlayGatherPumpkinAnim(showTextWindow, fb_old, 2);
             PlayerModel.GetInstence().AddNangua(fb_old.Data.GetInt("pumpkin"));
         }
         if (fb_old.Data.GetInt("candy") > 0)
@@ -1009,19 +1010,19 @@ public class Game
             {
                 if (RandomService.GetRand(0, 10000) < rate_tangguo)
                 {
-                    ShowText.PlayGatherCandyAnim(showTextWindow, fb_old);
+                    ShowText.PlayGatherCandyAnim(showTextWindow, fb_old, 2);
                     PlayerModel.GetInstence().AddCandy(fb_old.Data.GetInt("candy"));
                 }
             }
             else
             {
-                ShowText.PlayGatherCandyAnim(showTextWindow, fb_old);
+                ShowText.PlayGatherCandyAnim(showTextWindow, fb_old, 2);
                 PlayerModel.GetInstence().AddCandy(fb_old.Data.GetInt("candy"));
             }
         }
         if (fb_old.Data.GetInt("dragonsoul") > 0)
         {
-            ShowText.PlayDragonSoulAnim(showTextWindow, fb_old);
+            ShowText.PlayDragonSoulAnim(showTextWindow, fb_old, 2);
             PlayerModel.GetInstence().EggDragonSoul(fb_old, fb_old.Data.GetInt("dragonsoul"));
         }
         if (fb_old.Data.GetInt("moneyegg") > 0)
@@ -1031,12 +1032,12 @@ public class Game
         }
         if (fb_old.Data.GetInt("timeegg") > 0 && Players_max_type == LIMIT.TIME)
         {
-            ShowText.PlayGatherTimeAnim(showTextWindow, fb_old);
+            ShowText.PlayGatherTimeAnim(showTextWindow, fb_old, 2);
             add_egg_time(fb_old.Data.GetInt("timeegg"));
         }
         if (fb_old.Data.GetInt("movesegg") > 0 && Players_max_type == LIMIT.MOVE)
         {
-            ShowText.PlayGatherTimeAnim(showTextWindow, fb_old);
+            ShowText.PlayGatherTimeAnim(showTextWindow, fb_old, 2);
             add_egg_move(fb_old.Data.GetInt("movesegg"));
         }
         for (int i = 0; i < colls.Length; i++)
@@ -1053,7 +1054,7 @@ public class Game
             ScoreAdd(_leng.m_score);
             if (try_add_dragon_power(_leng))
             {
-                ShowText.PlayDragonPowerAnim(Game.GetInstence().showTextWindow, fb_old);
+                ShowText.PlayDragonPowerAnim(Game.GetInstence().showTextWindow, fb_old, 2);
             }
             int break_key = int.Parse(_leng.m_key);
             if (ALL_TARGET_COUNT > 0)
@@ -1063,7 +1064,7 @@ public class Game
                     int new_val = need_break_cubes[break_key] - 1;
                     if (new_val >= 0)
                     {
-                        ShowText.ShowAchievedGoalsAnim(showTextWindow, fb_old);
+                        ShowText.ShowAchievedGoalsAnim(showTextWindow, fb_old, 2);
                         need_break_cubes[break_key] = new_val;
                         if (new_val == 0)
                         {

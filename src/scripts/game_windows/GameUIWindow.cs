@@ -105,6 +105,7 @@ public class GameUIWindow : UIWindowBase
         PlayerModel.GetInstence().isopengameui = true;
 		AddOnClickListener ("btn_pause", Btn_pause);
 		AddOnClickListener ("img_flash_bg", UseGoods, "-1|-1");
+		AddOnClickListener ("btn_useSkill", e => { Game.GetInstence ().SetDragonSkill (); ShowDarkBg (true); BoxManager.GetInstance ().DragonSkill (); });
 		GlobalEvent.AddEvent (GameStatus.GameEvents.event_4_use_item, Use_Item_Ok);
 		GlobalEvent.AddEvent (PlayerModel.PlayerModelEvents.hero_property_change, Hero_Property_Change);
 		GlobalEvent.AddEvent (GameStatus.GameEvents.event_4_start_change, Start_change);

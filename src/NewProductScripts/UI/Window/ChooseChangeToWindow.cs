@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Game;
-using Debugger;
+using static Game;
 
 public class ChooseChangeToWindow : UIWindowBase
 {

@@ -65,7 +65,7 @@ public class LevelWindow : UIWindowBase
 
     public override void OnOpen()
     {
-        PlayAudio.PlayRandomBg();
+        PlayAudio.PlayRandomBg("");
         AddOnClickListener("btn_shop", Btn_shop);
         AddOnClickListener("btn_little_dragon", Btn_little_dragon);
         AddOnClickListener("btn_prize", Btn_prize);
@@ -108,7 +108,7 @@ public class LevelWindow : UIWindowBase
         LevelReuseItem lri = tmpItem.transform.gameObject.GetComponent<LevelReuseItem>();
 
         lri.Init(0);
-        lri.SetContent(top);
+        lri.SetContent(top, null);
 
         all_item_pos = lri.all_item_pos;
 

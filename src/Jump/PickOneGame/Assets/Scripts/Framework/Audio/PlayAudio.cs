@@ -1,5 +1,4 @@
 using System;
-using Renvoro;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Random = System.Random;

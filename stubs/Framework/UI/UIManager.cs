@@ -1,0 +1,105 @@
+// Replacement for the app framework's UIManager: builds windows from their views (one per window type,
+// kept), opens, shows, finds and closes them with their hooks and enter/exit animations.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UILayerManager
+{
+    public Transform m_NormalLayerParent;
+}
+
+public static class UIManager
+{
+    static UILayerManager s_layers;
+    static readonly Dictionary<Type, UIWindowBase> s_windows = new Dictionary<Type, UIWindowBase>();
+    static readonly List<UIWindowBase> s_open = new List<UIWindowBase>();
+    static int s_count;
+
+    static UIManager()
+    {
+        Engine.Resetting += () => { s_layers = null; s_windows.Clear(); s_open.Clear(); };
+    }
+
+    // The root "UIRoot" with the layer "Normal" under which the windows hang.
+    public static UILayerManager s_UILayerManager
+    {
+        get
+        {
+            if (s_layers == null)
+            {
+                GameObject root = new GameObject("UIRoot", typeof(RectTransform));
+                GameObject normal = new GameObject("Normal", typeof(RectTransform));
+                normal.transform.SetParent(root.transform, false);
+                s_layers = new UILayerManager { m_NormalLayerParent = normal.transform };
+            }
+            return s_layers;
+        }
+    }
+
+    // The window of type T, built (hidden, OnInit once) the first time.
+    public static T CreateUIWindow<T>() where T : UIWindowBase
+    {
+        UIWindowBase w;
+        if (s_windows.TryGetValue(typeof(T), out w)) return (T)w;
+        string name = typeof(T).Name;
+        GameObject go = ViewLoader.Build(name, s_UILayerManager.m_NormalLayerParent);
+        w = go.GetComponent<T>();
+        if (w == null) throw new Exception("view '" + name + "' does not list " + name + " on its root \".\"");
+        s_windows[typeof(T)] = w;
+        w.Init(++s_count);
+        w.OnInit();
+        return (T)w;
+    }
+
+    // OnOpen, then EnterAnim; when it ends: OnShow, OnRefresh.
+    public static T OpenUIWindow<T>() where T : UIWindowBase
+    {
+        T w = CreateUIWindow<T>();
+        s_open.Remove(w);
+        s_open.Add(w);
+        w.gameObject.SetActive(true);
+        w.transform.SetAsLastSibling();
+        w.OnOpen();
+        w.StartCoroutine(w.EnterAnim(Entered, null));
+        return w;
+    }
+
+    static void Entered(UIWindowBase ui, UICallBack callBack, params object[] objs)
+    {
+        ui.OnShow();
+        ui.OnRefresh();
+        if (callBack != null) callBack(ui, objs);
+    }
+
+    public static T GetUI<T>() where T : UIWindowBase
+    {
+        foreach (UIWindowBase w in s_open) if (w is T) return (T)w;
+        return null;
+    }
+
+    public static void ShowUI(UIWindowBase ui) { ui.Show(); }
+
+    public static List<UIWindowBase> GetOpenWindows() { return new List<UIWindowBase>(s_open); }
+
+    public static void CloseUIWindow<T>() where T : UIWindowBase
+    {
+        T w = GetUI<T>();
+        if (w != null) CloseUIWindow(w);
+    }
+
+    // OnClose, then ExitAnim (or not); when it ends the window hides (unless opened again) and callBack runs.
+    public static void CloseUIWindow(UIWindowBase ui, bool isPlayAnim = true, UICallBack callBack = null, params object[] objs)
+    {
+        if (!s_open.Remove(ui)) return;
+        ui.OnClose();
+        if (isPlayAnim) ui.StartCoroutine(ui.ExitAnim(Exited, callBack, objs));
+        else Exited(ui, callBack, objs);
+    }
+
+    static void Exited(UIWindowBase ui, UICallBack callBack, params object[] objs)
+    {
+        if (!s_open.Contains(ui)) ui.gameObject.SetActive(false);
+        if (callBack != null) callBack(ui, objs);
+    }
+}

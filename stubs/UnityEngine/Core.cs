@@ -1,0 +1,327 @@
+// Stand-in for the Unity engine (UnityEngine.Object, GameObject, Component, Behaviour, MonoBehaviour,
+// Transform, RectTransform, Coroutine and yield instructions): a plain object tree with components.
+// The lifecycle (Awake, OnEnable, Start, Update, ...) is driven by Engine (Engine.cs).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        static int s_lastId;
+        readonly int m_id = ++s_lastId;
+        string m_name;
+        internal bool m_destroyed;
+
+        public virtual string name { get { return m_name; } set { m_name = value; } }
+        public int GetInstanceID() { return m_id; }
+
+        public static void Destroy(Object obj, float t = 0f) { Engine.DestroyLater(obj, t); }
+        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
+
+        // Unity's null semantics: a destroyed object equals null and is false.
+        static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.m_destroyed; }
+        public static implicit operator bool(Object o) { return !IsNull(o); }
+        public static bool operator ==(Object a, Object b)
+        {
+            bool na = IsNull(a), nb = IsNull(b);
+            return na || nb ? na && nb : ReferenceEquals(a, b);
+        }
+        public static bool operator !=(Object a, Object b) { return !(a == b); }
+        public override bool Equals(object o) { return o is Object u ? this == u : o == null && IsNull(this); }
+        public override int GetHashCode() { return m_id; }
+        public override string ToString() { return name + " (" + GetType().Name + ")"; }
+    }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> m_components = new List<Component>();
+        bool m_active = true;
+
+        public Transform transform { get; private set; }
+        public GameObject gameObject { get { return this; } }
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            transform = Array.IndexOf(components, typeof(RectTransform)) >= 0 ? new RectTransform() : new Transform();
+            transform.m_go = this;
+            m_components.Add(transform);
+            Engine.s_roots.Add(this);
+            foreach (Type t in components) AddComponent(t);
+        }
+
+        public bool activeSelf { get { return m_active; } }
+        public bool activeInHierarchy
+        {
+            get { return m_active && (transform.m_parent == null || transform.m_parent.gameObject.activeInHierarchy); }
+        }
+
+        public void SetActive(bool value)
+        {
+            if (m_active == value) return;
+            m_active = value;
+            Engine.Refresh(transform);
+        }
+
+        public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+        public Component AddComponent(Type type)
+        {
+            if (typeof(Transform).IsAssignableFrom(type))
+            {
+                if (!type.IsInstanceOfType(transform)) ReplaceTransform();
+                return transform;
+            }
+            Component c = (Component)Activator.CreateInstance(type, true);
+            c.m_go = this;
+            m_components.Add(c);
+            if (c is MonoBehaviour mb) Engine.Added(mb);
+            return c;
+        }
+
+        // AddComponent<RectTransform>() on a plain object: the RectTransform takes the Transform's place.
+        void ReplaceTransform()
+        {
+            Transform old = transform;
+            RectTransform rt = new RectTransform { m_go = this, m_parent = old.m_parent };
+            rt.localPosition = old.localPosition; rt.localScale = old.localScale; rt.localEulerAngles = old.localEulerAngles;
+            rt.m_children.AddRange(old.m_children);
+            foreach (Transform c in rt.m_children) c.m_parent = rt;
+            if (old.m_parent != null) old.m_parent.m_children[old.m_parent.m_children.IndexOf(old)] = rt;
+            m_components[0] = transform = rt;
+            old.m_destroyed = true;
+        }
+
+        public T GetComponent<T>()
+        {
+            foreach (Component c in m_components) if (c is T t) return t;
+            return default(T);
+        }
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in m_components) if (type.IsInstanceOfType(c)) return c;
+            return null;
+        }
+        public T[] GetComponents<T>()
+        {
+            List<T> list = new List<T>();
+            foreach (Component c in m_components) if (c is T t) list.Add(t);
+            return list.ToArray();
+        }
+        public T GetComponentInChildren<T>(bool includeInactive = false)
+        {
+            T[] all = GetComponentsInChildren<T>(includeInactive);
+            return all.Length > 0 ? all[0] : default(T);
+        }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            List<T> list = new List<T>();
+            Collect(transform, includeInactive, list);
+            return list.ToArray();
+        }
+        static void Collect<T>(Transform t, bool includeInactive, List<T> list)
+        {
+            if (!includeInactive && !t.gameObject.activeInHierarchy) return;
+            foreach (Component c in t.gameObject.m_components) if (c is T x) list.Add(x);
+            foreach (Transform child in t.m_children) Collect(child, includeInactive, list);
+        }
+    }
+
+    public class Component : Object
+    {
+        internal GameObject m_go;
+
+        public GameObject gameObject { get { return m_go; } }
+        public Transform transform { get { return m_go == null ? null : m_go.transform; } }
+        public override string name
+        {
+            get { return m_go == null ? base.name : m_go.name; }
+            set { if (m_go == null) base.name = value; else m_go.name = value; }
+        }
+
+        public T GetComponent<T>() { return m_go.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return m_go.GetComponent(type); }
+        public T[] GetComponents<T>() { return m_go.GetComponents<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { return m_go.GetComponentInChildren<T>(includeInactive); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_go.GetComponentsInChildren<T>(includeInactive); }
+    }
+
+    public class Behaviour : Component
+    {
+        bool m_enabled = true;
+        public bool enabled
+        {
+            get { return m_enabled; }
+            set
+            {
+                if (m_enabled == value) return;
+                m_enabled = value;
+                if (this is MonoBehaviour mb && m_go != null) Engine.RefreshOne(mb);
+            }
+        }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool m_awoken, m_on, m_started;
+        internal readonly List<Coroutine> m_routines = new List<Coroutine>();
+
+        // Runs the routine up to its first yield now; Engine.Update resumes it.
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (m_go == null || !m_go.activeInHierarchy)
+            {
+                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+                return null;
+            }
+            Coroutine c = new Coroutine(this, routine);
+            m_routines.Add(c);
+            c.Step();
+            return c;
+        }
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine == null) return;
+            routine.m_done = true;
+            m_routines.Remove(routine);
+        }
+        public void StopAllCoroutines()
+        {
+            foreach (Coroutine c in m_routines) c.m_done = true;
+            m_routines.Clear();
+        }
+    }
+
+    public class YieldInstruction { }
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float m_seconds;
+        public WaitForSeconds(float seconds) { m_seconds = seconds; }
+    }
+
+    // A running IEnumerator: `null` / WaitForEndOfFrame resume next frame, WaitForSeconds after that
+    // much Time.time, a Coroutine or IEnumerator when that one has finished.
+    public sealed class Coroutine : YieldInstruction
+    {
+        readonly MonoBehaviour m_owner;
+        readonly IEnumerator m_routine;
+        internal bool m_done;
+        int m_frame;
+        float m_until;
+        Coroutine m_wait;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { m_owner = owner; m_routine = routine; }
+
+        internal bool Ready
+        {
+            get { return !m_done && (m_wait != null ? m_wait.m_done : Engine.s_frame > m_frame && Time.time >= m_until); }
+        }
+
+        internal void Step()
+        {
+            m_wait = null;
+            m_until = 0f;
+            m_frame = Engine.s_frame;
+            if (!m_routine.MoveNext())
+            {
+                m_done = true;
+                m_owner.m_routines.Remove(this);
+                return;
+            }
+            object y = m_routine.Current;
+            if (y is WaitForSeconds w) m_until = Time.time + w.m_seconds;
+            else if (y is Coroutine c) m_wait = c;
+            else if (y is IEnumerator e) m_wait = m_owner.StartCoroutine(e);
+        }
+    }
+
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform m_parent;
+        internal readonly List<Transform> m_children = new List<Transform>();
+
+        public Vector3 localPosition { get; set; }
+        public Vector3 localScale { get; set; } = Vector3.one;
+        public Vector3 localEulerAngles { get; set; }
+
+        // World values: the parent's position plus the local position scaled by the parent's world scale;
+        // angles add up along the tree.
+        public Vector3 position
+        {
+            get { return m_parent == null ? localPosition : m_parent.position + Vector3.Scale(m_parent.WorldScale, localPosition); }
+            set { localPosition = m_parent == null ? value : Divide(value - m_parent.position, m_parent.WorldScale); }
+        }
+        public Vector3 eulerAngles
+        {
+            get { return m_parent == null ? localEulerAngles : m_parent.eulerAngles + localEulerAngles; }
+            set { localEulerAngles = m_parent == null ? value : value - m_parent.eulerAngles; }
+        }
+        public Quaternion rotation
+        {
+            get { return Quaternion.Euler(eulerAngles); }
+            set { eulerAngles = value.eulerAngles; }
+        }
+        Vector3 WorldScale { get { return m_parent == null ? localScale : Vector3.Scale(m_parent.WorldScale, localScale); } }
+        static Vector3 Divide(Vector3 a, Vector3 b)
+        {
+            return new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
+        }
+
+        public Transform parent { get { return m_parent; } set { SetParent(value); } }
+
+        public void SetParent(Transform p, bool worldPositionStays = true)
+        {
+            Vector3 pos = position, scale = WorldScale, euler = eulerAngles;
+            if (m_parent != null) m_parent.m_children.Remove(this); else Engine.s_roots.Remove(gameObject);
+            m_parent = p;
+            if (p != null) p.m_children.Add(this); else Engine.s_roots.Add(gameObject);
+            if (worldPositionStays)
+            {
+                position = pos;
+                localScale = p == null ? scale : Divide(scale, p.WorldScale);
+                eulerAngles = euler;
+            }
+            Engine.Refresh(this);
+        }
+
+        public int childCount { get { return m_children.Count; } }
+        public Transform GetChild(int index) { return m_children[index]; }
+
+        // A child by name, or a '/'-separated path of names below this transform.
+        public Transform Find(string n)
+        {
+            Transform t = this;
+            foreach (string part in n.Split('/'))
+            {
+                t = t.m_children.Find(c => c.name == part);
+                if (t == null) return null;
+            }
+            return t;
+        }
+
+        List<Transform> Siblings { get { return m_parent != null ? m_parent.m_children : null; } }
+        public int GetSiblingIndex() { return Siblings != null ? Siblings.IndexOf(this) : Engine.s_roots.IndexOf(gameObject); }
+        public void SetAsLastSibling()
+        {
+            if (Siblings == null) return;
+            Siblings.Remove(this);
+            Siblings.Add(this);
+        }
+
+        public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }
+    }
+
+    public class RectTransform : Transform
+    {
+        public Vector2 anchoredPosition
+        {
+            get { return localPosition; }
+            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
+        }
+        public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
+        public Vector2 sizeDelta { get; set; }
+    }
+}

@@ -1,0 +1,88 @@
+// Stand-in for the Unity engine's assets and renderers (UnityEngine.Texture2D, Sprite, TextAsset, AudioClip,
+// AudioSource, Animator, SpriteRenderer, Canvas): plain state holders; nothing is drawn or heard.
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        public TextAsset(string text) { this.text = text; }
+        public string text { get; private set; }
+    }
+
+    public class Texture2D : Object
+    {
+        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public int width { get; private set; }
+        public int height { get; private set; }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Vector2 pivot { get; private set; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : null };
+        }
+    }
+
+    public class AudioClip : Object
+    {
+        internal AudioClip() { }
+        public float length { get; internal set; }
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+        }
+    }
+
+    // Playing lasts the clip's length (or until Stop when looping), in simulated time.
+    public class AudioSource : Behaviour
+    {
+        float m_start;
+        bool m_playing;
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public bool loop { get; set; }
+        public float pitch { get; set; } = 1f;
+        public void Play() { m_playing = true; m_start = Time.time; }
+        public void Stop() { m_playing = false; }
+        public bool isPlaying
+        {
+            get { return m_playing && clip != null && (loop || Time.time < m_start + clip.length); }
+        }
+    }
+
+    public class AnimationClip : Object { }
+
+    public struct AnimatorClipInfo
+    {
+        public AnimationClip clip { get; internal set; }
+    }
+
+    // Play/CrossFade record the state; GetCurrentAnimatorClipInfo answers it.
+    public class Animator : Behaviour
+    {
+        string m_state;
+        public void Play(string stateName) { m_state = stateName; }
+        public void Play(string stateName, int layer, float normalizedTime) { m_state = stateName; }
+        public void CrossFade(string stateName, float normalizedTransitionDuration) { m_state = stateName; }
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
+        {
+            return new[] { new AnimatorClipInfo { clip = new AnimationClip { name = m_state } } };
+        }
+    }
+
+    public class SpriteRenderer : Component
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+    }
+
+    public class Canvas : Behaviour
+    {
+        public int sortingOrder { get; set; }
+    }
+}
