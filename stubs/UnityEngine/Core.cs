@@ -71,7 +71,7 @@ namespace UnityEngine
         {
             if (typeof(Transform).IsAssignableFrom(type))
             {
-                if (!type.IsInstanceOfType(transform)) ReplaceTransform();
+                if (!type.IsInstanceOfType(transform)) throw new ArgumentException(name + ": a RectTransform is given by new GameObject(name, typeof(RectTransform))");
                 return transform;
             }
             Component c = (Component)Activator.CreateInstance(type, true);
@@ -79,19 +79,6 @@ namespace UnityEngine
             m_components.Add(c);
             if (c is MonoBehaviour mb) Engine.Added(mb);
             return c;
-        }
-
-        // AddComponent<RectTransform>() on a plain object: the RectTransform takes the Transform's place.
-        void ReplaceTransform()
-        {
-            Transform old = transform;
-            RectTransform rt = new RectTransform { m_go = this, m_parent = old.m_parent };
-            rt.localPosition = old.localPosition; rt.localScale = old.localScale; rt.localEulerAngles = old.localEulerAngles;
-            rt.m_children.AddRange(old.m_children);
-            foreach (Transform c in rt.m_children) c.m_parent = rt;
-            if (old.m_parent != null) old.m_parent.m_children[old.m_parent.m_children.IndexOf(old)] = rt;
-            m_components[0] = transform = rt;
-            old.m_destroyed = true;
         }
 
         public T GetComponent<T>()
@@ -142,8 +129,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return m_go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_go.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_go.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return m_go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_go.GetComponentsInChildren<T>(includeInactive); }
     }
@@ -181,12 +166,6 @@ namespace UnityEngine
             c.Step();
             return c;
         }
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine == null) return;
-            routine.m_done = true;
-            m_routines.Remove(routine);
-        }
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in m_routines) c.m_done = true;
@@ -203,7 +182,7 @@ namespace UnityEngine
     }
 
     // A running IEnumerator: `null` / WaitForEndOfFrame resume next frame, WaitForSeconds after that
-    // much Time.time, a Coroutine or IEnumerator when that one has finished.
+    // much Time.time.
     public sealed class Coroutine : YieldInstruction
     {
         readonly MonoBehaviour m_owner;
@@ -211,18 +190,16 @@ namespace UnityEngine
         internal bool m_done;
         int m_frame;
         float m_until;
-        Coroutine m_wait;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { m_owner = owner; m_routine = routine; }
 
         internal bool Ready
         {
-            get { return !m_done && (m_wait != null ? m_wait.m_done : Engine.s_frame > m_frame && Time.time >= m_until); }
+            get { return !m_done && Engine.s_frame > m_frame && Time.time >= m_until; }
         }
 
         internal void Step()
         {
-            m_wait = null;
             m_until = 0f;
             m_frame = Engine.s_frame;
             if (!m_routine.MoveNext())
@@ -231,10 +208,7 @@ namespace UnityEngine
                 m_owner.m_routines.Remove(this);
                 return;
             }
-            object y = m_routine.Current;
-            if (y is WaitForSeconds w) m_until = Time.time + w.m_seconds;
-            else if (y is Coroutine c) m_wait = c;
-            else if (y is IEnumerator e) m_wait = m_owner.StartCoroutine(e);
+            if (m_routine.Current is WaitForSeconds w) m_until = Time.time + w.m_seconds;
         }
     }
 
@@ -287,28 +261,12 @@ namespace UnityEngine
             Engine.Refresh(this);
         }
 
-        public int childCount { get { return m_children.Count; } }
-        public Transform GetChild(int index) { return m_children[index]; }
-
-        // A child by name, or a '/'-separated path of names below this transform.
-        public Transform Find(string n)
-        {
-            Transform t = this;
-            foreach (string part in n.Split('/'))
-            {
-                t = t.m_children.Find(c => c.name == part);
-                if (t == null) return null;
-            }
-            return t;
-        }
-
-        List<Transform> Siblings { get { return m_parent != null ? m_parent.m_children : null; } }
-        public int GetSiblingIndex() { return Siblings != null ? Siblings.IndexOf(this) : Engine.s_roots.IndexOf(gameObject); }
         public void SetAsLastSibling()
         {
-            if (Siblings == null) return;
-            Siblings.Remove(this);
-            Siblings.Add(this);
+            List<Transform> siblings = m_parent != null ? m_parent.m_children : null;
+            if (siblings == null) return;
+            siblings.Remove(this);
+            siblings.Add(this);
         }
 
         public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }

@@ -18,11 +18,9 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : null };
+            return new Sprite { texture = texture, name = texture != null ? texture.name : null };
         }
     }
 
@@ -30,13 +28,9 @@ namespace UnityEngine
     {
         internal AudioClip() { }
         public float length { get; internal set; }
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
-        }
     }
 
-    // Playing lasts the clip's length (or until Stop when looping), in simulated time.
+    // Playing lasts the clip's length (for ever when looping), in simulated time.
     public class AudioSource : Behaviour
     {
         float m_start;
@@ -44,9 +38,7 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        public float pitch { get; set; } = 1f;
         public void Play() { m_playing = true; m_start = Time.time; }
-        public void Stop() { m_playing = false; }
         public bool isPlaying
         {
             get { return m_playing && clip != null && (loop || Time.time < m_start + clip.length); }

@@ -62,7 +62,7 @@ public class AlterWindow : UIWindowBase
     {
         SingleData s = PlayerModel.GetInstence().GetShopData().GetLineFromKey(shopid.ToString());
         UGUITool.set_icon(GetImage("img_buy_" + index), s.GetString("icon"));
-        SetText("txt_buy_" + index, s.GetString("item_name") + " x" + s.GetString("num"));
+        SetText("txt_buy_" + index, s.GetString("item_name"));
         SetText("txt_buycost_" + index, s.GetString("cost"));
         AddOnClickListener("btn_buy_" + index, Btn_buy, shopid.ToString());
     }

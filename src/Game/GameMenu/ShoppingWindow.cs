@@ -71,14 +71,15 @@ public class ShoppingWindow : UIWindowBase
     /// </summary>
     private void Btn_buy(InputUIOnClickEvent e)
     {
-        if (PlayerModel.GetInstence().GetShopData().GetLineFromKey(e.m_pram).GetInt("pay") == 0)
+        SingleData s = PlayerModel.GetInstence().GetShopData().GetLineFromKey(e.m_pram);
+        if (s.GetInt("pay") == 0)
         {
             ApplicationStatusManager.GetStatus<MainMenuStatus>().Buy(e, "您确定支付吗?", "已有道具");
             return;
         }
         PlayerModel.GetInstence().BuyItem(e.m_pram, (string id) =>
         {
-            AlterManager.GetInstence().PopGoodsNobg(id);
+            AlterManager.GetInstence().PopGoods(s.GetString("item"), s.GetInt("num"));
         }, (string error) =>
         {
             AlterManager.GetInstence().Alter("余额不足!");

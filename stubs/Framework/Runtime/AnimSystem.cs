@@ -160,7 +160,7 @@ public static class AnimSystem
                 set += p =>
                 {
                     Color v = new Color(a.r + (b.r - a.r) * p, a.g + (b.g - a.g) * p, a.b + (b.b - a.b) * p, a.a + (b.a - a.a) * p);
-                    if (g != null) g.color = v; else r.color = v;
+                    if (g != null) g.color = v; else if (r != null) r.color = v;
                 };
             }
             return set;

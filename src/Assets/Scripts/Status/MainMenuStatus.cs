@@ -19,6 +19,8 @@ public class MainMenuStatus : IApplicationStatus
     {
         UIManager.CloseUIWindow<LevelInformationWindow>();
         UIManager.CloseUIWindow<HallowmasWindow>();
+        UIManager.CloseUIWindow<FirstChargeWindow>();
+        UIManager.CloseUIWindow<SignInWindow>();
         UIManager.CloseUIWindow<ShopBarWindow>();
         UIManager.CloseUIWindow<LevelWindow>();
     }
