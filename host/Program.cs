@@ -18,10 +18,12 @@ public static class Program
         int save = Array.IndexOf(args, "--save");
         if (save >= 0 && save + 1 < args.Length) Engine.PersistentDataPath = args[save + 1];
 
+        bool quit = false;
+        Engine.Quitting += () => quit = true;
         Start();
 
         string line;
-        while ((line = Console.ReadLine()) != null)
+        while (!quit && (line = Console.ReadLine()) != null)
         {
             string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if (w.Length == 0 || w[0].StartsWith("#")) continue;
@@ -32,11 +34,11 @@ public static class Program
                 case "wait": Run(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
                 case "show": Show(w.Length > 1 ? w[1] : null); break;
                 case "seed": UnityEngine.Random.InitState(int.Parse(w[1])); break;
-                case "quit": Engine.Quit(); return;
+                case "quit": Engine.Quit(); break;
                 default: Console.WriteLine("commands: click NAME [PARAM] | wait SECONDS | show [WINDOW] | seed N | quit"); break;
             }
         }
-        Engine.Quit();
+        if (!quit) Engine.Quit();
     }
 
     /// <summary>What Unity's scene does: the ApplicationManager with the first status, then the first frame.</summary>

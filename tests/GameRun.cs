@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,13 +14,35 @@ public class GameRun : IDisposable
 {
     public readonly string m_saveDir = Path.Combine(Path.GetTempPath(), "dragonegg-test-" + Guid.NewGuid().ToString("N"));
 
+    // The game's statics as a new process has them (captured once, before any run), put back before each run.
+    static readonly List<KeyValuePair<FieldInfo, object>> s_statics = typeof(Game).Assembly.GetTypes()
+        .Where(t => !t.ContainsGenericParameters)
+        .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+        .Where(f => !f.IsInitOnly && !f.IsLiteral)
+        .Select(f => new KeyValuePair<FieldInfo, object>(f, f.GetValue(null))).ToList();
+
     public GameRun(int seed = 1, bool start = true)
     {
-        Engine.Reset();
+        Clear();
         AndroidPay.Instance.m_testPaid = false;
         Engine.PersistentDataPath = m_saveDir;
         UnityEngine.Random.InitState(seed);
         if (start) Program.Start();
+    }
+
+    static void Clear()
+    {
+        Engine.Reset();
+        foreach (var f in s_statics) f.Key.SetValue(null, f.Value);
+        PlayerModel p = PlayerModel.GetInstence();
+        p.isopenshop = p.isopenegg = p.isopengameui = p.isopenfirstcharge = false;
+    }
+
+    /// <summary>Quit and start again on the same save, as a new process would.</summary>
+    public static void Restart()
+    {
+        Clear();
+        Program.Start();
     }
 
     public static void Wait(float seconds) { Program.Run(seconds); }

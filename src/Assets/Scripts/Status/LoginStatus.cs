@@ -10,6 +10,8 @@ public class LoginStatus : IApplicationStatus
         ADMain.Init();
         PlayerModel.GetInstence().InitStage();
         PlayerModel.GetInstence().InitData();
+        PlayAudio.SetMusicValue(PlayerModel.GetInstence().GetMusicVolume());
+        PlayAudio.SetSoundValue(PlayerModel.GetInstence().GetSoundVolume());
 
         UIManager.OpenUIWindow<HealthyGameWindow>();
         Timer.DelayCallBack(HealthyGameWindow.c_healthyGameTime, (o) =>
