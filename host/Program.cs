@@ -90,7 +90,7 @@ public static class Program
                 var text = g.GetComponent<Text>();
                 if (text != null && !string.IsNullOrEmpty(text.text)) s.Add("\"" + text.text.Replace("\n", "\\n") + "\"");
                 var img = g.GetComponent<Image>();
-                if (img != null && img.sprite != null) s.Add("image " + img.sprite.name);
+                if (img != null) s.Add(img.sprite != null ? "image " + img.sprite.name : "image");
                 var sr = g.GetComponent<SpriteRenderer>();
                 if (sr != null && sr.sprite != null) s.Add("sprite " + sr.sprite.name);
                 var slider = g.GetComponent<Slider>();

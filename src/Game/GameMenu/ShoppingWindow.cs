@@ -79,7 +79,7 @@ public class ShoppingWindow : UIWindowBase
         }
         PlayerModel.GetInstence().BuyItem(e.m_pram, (string id) =>
         {
-            AlterManager.GetInstence().PopGoods(s.GetString("item"), s.GetInt("num"));
+            AlterManager.GetInstence().PopGoods(s.GetString("item"), s.GetInt("num"), 2);
         }, (string error) =>
         {
             AlterManager.GetInstence().Alter("余额不足!");

@@ -1,5 +1,6 @@
-// Replacement for the app framework's UIManager: builds windows from their views (one per window type,
-// kept), opens, shows, finds and closes them with their hooks and enter/exit animations.
+// Replacement for the app framework's UIManager: builds windows from their views (several of a type may be
+// open at once, closed ones are kept for reuse), opens, shows, finds and closes them with their hooks and
+// enter/exit animations.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,7 +13,7 @@ public class UILayerManager
 public static class UIManager
 {
     static UILayerManager s_layers;
-    static readonly Dictionary<Type, UIWindowBase> s_windows = new Dictionary<Type, UIWindowBase>();
+    static readonly Dictionary<Type, List<UIWindowBase>> s_windows = new Dictionary<Type, List<UIWindowBase>>();
     static readonly List<UIWindowBase> s_open = new List<UIWindowBase>();
     static int s_count;
 
@@ -37,26 +38,27 @@ public static class UIManager
         }
     }
 
-    // The window of type T, built (hidden, OnInit once) the first time.
+    // A new window of type T built from its view (OnInit once), kept for OpenUIWindow while it is not open.
     public static T CreateUIWindow<T>() where T : UIWindowBase
     {
-        UIWindowBase w;
-        if (s_windows.TryGetValue(typeof(T), out w)) return (T)w;
         string name = typeof(T).Name;
         GameObject go = ViewLoader.Build(name, s_UILayerManager.m_NormalLayerParent);
-        w = go.GetComponent<T>();
+        T w = go.GetComponent<T>();
         if (w == null) throw new Exception("view '" + name + "' does not list " + name + " on its root \".\"");
-        s_windows[typeof(T)] = w;
+        List<UIWindowBase> list;
+        if (!s_windows.TryGetValue(typeof(T), out list)) s_windows[typeof(T)] = list = new List<UIWindowBase>();
+        list.Add(w);
         w.Init(++s_count);
         w.OnInit();
-        return (T)w;
+        return w;
     }
 
-    // OnOpen, then EnterAnim; when it ends: OnShow, OnRefresh.
+    // A kept window of type T that is not open (else a new one): OnOpen, then EnterAnim; when it ends: OnShow, OnRefresh.
     public static T OpenUIWindow<T>() where T : UIWindowBase
     {
-        T w = CreateUIWindow<T>();
-        s_open.Remove(w);
+        List<UIWindowBase> list;
+        T w = s_windows.TryGetValue(typeof(T), out list) ? (T)list.Find(k => !s_open.Contains(k)) : null;
+        if (w == null) w = CreateUIWindow<T>();
         s_open.Add(w);
         w.gameObject.SetActive(true);
         w.transform.SetAsLastSibling();

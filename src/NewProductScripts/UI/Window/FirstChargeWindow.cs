@@ -87,6 +87,7 @@ public class FirstChargeWindow : UIWindowBase
         var idx = e.m_pram;
         var cnyData = PlayerModel.GetInstence().GetShopData().GetLineFromKey(idx);
         PlayerModel.GetInstence().SendDataEvent("ClickBuyDiamond", cnyData.GetString("num"));
+        ApplicationStatusManager.GetStatus<MainMenuStatus>().Buy(e, "您确定支付吗?", "已有道具");
     }
     private void Btn_Luxury(InputUIOnClickEvent e)
     {

@@ -37,6 +37,7 @@ public class AlterManager  {
         alter = UIManager.OpenUIWindow<PopGoodsWindow>();
         alter.SetContent(id, num, time);
         UIManager.ShowUI(alter);
+        alter.SetShowContent();
     }
     /// <summary>
 	/// pop无黑色底板
