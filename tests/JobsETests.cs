@@ -44,12 +44,9 @@ public class JobsETests
         return Under(GameRun.Window<T>().GetGameObject(parent), name).activeInHierarchy;
     }
 
-    /// <summary>Starts with records prepared as a player would have them, then goes to the map.
-    /// The game's statics outlive Engine.Reset in this process: the player is dropped first.</summary>
+    /// <summary>Starts with records prepared as a player would have them, then goes to the map.</summary>
     static void StartAt(params object[] tableKeyValue)
     {
-        PlayerModel.hero = null;
-        ShoppingWindow.btn_idx = ShoppingWindow.Shopping.props;
         for (int i = 0; i < tableKeyValue.Length; i += 3)
             RecordManager.SaveRecord((string)tableKeyValue[i], (string)tableKeyValue[i + 1], tableKeyValue[i + 2]);
         Program.Start();
