@@ -75,6 +75,33 @@ public class GameRun : IDisposable
         if (UIManager.GetUI<FirstChargeWindow>() != null) { Click("btn_close"); Wait(1); }
     }
 
+    /// <summary>Save records (table, key, value, ...) as a player would have them, then start and go to the map.</summary>
+    public static void StartOnMap(params object[] records)
+    {
+        for (int i = 0; i < records.Length; i += 3)
+            RecordManager.SaveRecord((string)records[i], (string)records[i + 1], records[i + 2]);
+        Program.Start();
+        ToMap();
+    }
+
+    /// <summary>From the map: open level lv's information and start it, past the AD gift box if it comes up,
+    /// then give the loading `loading` seconds (0 to watch it).</summary>
+    public static void EnterLevel(int lv, float loading = 2)
+    {
+        Click("Level_Item_btn_" + (lv - 1) % 8, lv.ToString());
+        Click("btn_start");
+        Wait(1.1f);
+        if (UIManager.GetUI<LevelInformationWindow>() != null) Click("btn_AD_Close");
+        Wait(loading);
+    }
+
+    /// <summary>The id of the box in board cell x|y, 0 for an empty cell.</summary>
+    public static int Cell(int x, int y)
+    {
+        Game.BoxData b = Game.GetInstence().all_box_data[x, y];
+        return b.is_null ? 0 : b.Data.GetInt("ID");
+    }
+
     public void Dispose()
     {
         Engine.Reset();

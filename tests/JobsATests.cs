@@ -19,16 +19,6 @@ public class JobsATests
         return page.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
     }
 
-    // Map -> level information -> start; past the AD gift box if it comes up.
-    static void Enter(int lv)
-    {
-        GameRun.Click("Level_Item_btn_" + (lv - 1), lv.ToString());
-        GameRun.Wait(0.5f);
-        GameRun.Click("btn_start");
-        GameRun.Wait(1.1f);
-        if (UIManager.GetUI<LevelInformationWindow>() != null) GameRun.Click("btn_AD_Close");
-    }
-
     static AudioSource Playing(string clipPrefix)
     {
         return Engine.Roots.First(g => g.name == "AudioManager").GetComponents<AudioSource>().First(s => s.clip.name.StartsWith(clipPrefix));
@@ -243,7 +233,7 @@ public class JobsATests
         using (new GameRun())
         {
             GameRun.ToMap();
-            Enter(1);
+            GameRun.EnterLevel(1, loading: 0);
             LoadingWindow loading = null;
             List<float> seen = new List<float>();
             for (int i = 0; i < 90 && UIManager.GetUI<GameUIWindow>() == null; i++)

@@ -13,33 +13,23 @@ public class JobsBTests
     static GameRun Level(int lv, int seed = 1, int superMode = 0)
     {
         GameRun run = new GameRun(seed, start: false);
-        RecordManager.SaveRecord("PlayerInfo", "ClearStage", 8);
-        RecordManager.SaveRecord("SP_MODE", "SP_MODE", superMode);
-        Program.Start();
-        GameRun.ToMap();
+        GameRun.StartOnMap("PlayerInfo", "ClearStage", 8, "SP_MODE", "SP_MODE", superMode);
         UnityEngine.Random.InitState(seed);            // as the host's "seed N": the board depends on the level's start only
-        GameRun.Click("Level_Item_btn_" + (lv - 1), lv.ToString());
-        GameRun.Wait(2);
-        GameRun.Click("btn_start");
-        GameRun.Wait(1.5f);
-        if (UIManager.GetUI<LevelInformationWindow>() != null) GameRun.Click("btn_AD_Close");
-        GameRun.Wait(3);
+        GameRun.EnterLevel(lv);
         return run;
     }
 
     static void Tap(int x, int y) { GameRun.Click("star_btn_click", x + "|" + y); }
 
-    static int Id(int x, int y) { Game.BoxData b = G.all_box_data[x, y]; return b.is_null ? 0 : b.Data.GetInt("ID"); }
-
     static IEnumerable<int[]> All() { for (int x = 0; x < G.mapw; x++) for (int y = 0; y < G.maph; y++) yield return new[] { x, y }; }
 
     static string Cells(IEnumerable<int[]> cells) { return string.Join(" ", cells.Select(c => c[0] + "|" + c[1]).OrderBy(s => s)); }
 
-    static string Empty() { return Cells(All().Where(c => Id(c[0], c[1]) == 0)); }
+    static string Empty() { return Cells(All().Where(c => GameRun.Cell(c[0], c[1]) == 0)); }
 
     static string Rect(int x0, int y0, int x1, int y1) { return Cells(All().Where(c => c[0] >= x0 && c[0] <= x1 && c[1] >= y0 && c[1] <= y1)); }
 
-    static int Count(int id) { return All().Count(c => Id(c[0], c[1]) == id); }
+    static int Count(int id) { return All().Count(c => GameRun.Cell(c[0], c[1]) == id); }
 
     static int Target(int id) { return G.need_break_cubes[id]; }
 
@@ -57,7 +47,7 @@ public class JobsBTests
         int team = G.all_box_data[x, y].Data.GetInt("eliminateTeam");
         for (int i = 0; i < g.Count; i++)
             foreach (int[] n in Near(g[i][0], g[i][1]))
-                if (Id(n[0], n[1]) / 10000 == 1 && G.all_box_data[n[0], n[1]].Data.GetInt("eliminateTeam") == team && !g.Any(c => c[0] == n[0] && c[1] == n[1])) g.Add(n);
+                if (GameRun.Cell(n[0], n[1]) / 10000 == 1 && G.all_box_data[n[0], n[1]].Data.GetInt("eliminateTeam") == team && !g.Any(c => c[0] == n[0] && c[1] == n[1])) g.Add(n);
         return g;
     }
 
@@ -69,8 +59,8 @@ public class JobsBTests
     /// <summary>Taps an egg group that touches a box of id (or, with touch false, none) and waits for the turn.</summary>
     static void TapGroup(int id, bool touch = true)
     {
-        int[] cell = All().First(c => Id(c[0], c[1]) / 10000 == 1 && Group(c[0], c[1]).Count > 1
-            && Group(c[0], c[1]).Any(g => Near(g[0], g[1]).Any(n => Id(n[0], n[1]) == id)) == touch);
+        int[] cell = All().First(c => GameRun.Cell(c[0], c[1]) / 10000 == 1 && Group(c[0], c[1]).Count > 1
+            && Group(c[0], c[1]).Any(g => Near(g[0], g[1]).Any(n => GameRun.Cell(n[0], n[1]) == id)) == touch);
         Tap(cell[0], cell[1]);
         GameRun.Wait(3);
     }
@@ -87,7 +77,7 @@ public class JobsBTests
             Tap(1, 2);                                  // a lone egg only shakes
             Assert.NotEqual(0f, BoxManager.GetInstance().all_box[1, 2].transform.localEulerAngles.z);
             GameRun.Wait(1);
-            Assert.Equal(10003, Id(1, 2));
+            Assert.Equal(10003, GameRun.Cell(1, 2));
             Assert.Equal("10", GameRun.Text<GameUIWindow>("txt_step_num"));
 
             Tap(1, 4);                                  // three red eggs pop, the eggs above fall, new ones drop
@@ -97,7 +87,7 @@ public class JobsBTests
             Assert.Equal(30, G.now_score);
             Assert.True(GameRun.Window<GameUIWindow>().GetSlider("slider_score").value > 0);
             Assert.False(GameRun.Active<GameUIWindow>("xingxing_0"));
-            Assert.Equal(new[] { 10001, 10002, 10002 }, new[] { Id(1, 4), Id(2, 4), Id(3, 4) });
+            Assert.Equal(new[] { 10001, 10002, 10002 }, new[] { GameRun.Cell(1, 4), GameRun.Cell(2, 4), GameRun.Cell(3, 4) });
             Assert.Equal("", Empty());
 
             Tap(0, 1);                                  // the other three: first star
@@ -121,7 +111,7 @@ public class JobsBTests
 
             Tap(2, 3);
             GameRun.Wait(2);
-            Assert.Equal(20002, Id(2, 3));
+            Assert.Equal(20002, GameRun.Cell(2, 3));
             Assert.Equal("8", GameRun.Text<GameUIWindow>("txt_step_num"));
 
             Tap(2, 3);                                  // the bomb clears its 3x3 square
@@ -137,7 +127,7 @@ public class JobsBTests
     {
         using (Level(2, seed: 28))
         {
-            int colour = Id(0, 1);
+            int colour = GameRun.Cell(0, 1);
             Assert.Equal("0|1 0|2 0|3 1|1 1|3 1|4 2|3 2|4 2|5", Cells(All().Where(c => Face(c[0], c[1]) == colour + "_1")));
             Assert.Equal("4|1 5|1 5|2 6|1 6|2", Cells(All().Where(c => Face(c[0], c[1]).EndsWith("_2"))));
             Tap(0, 1);                                  // nine and more: the magic box of that colour
@@ -154,19 +144,19 @@ public class JobsBTests
     {
         using (Level(1))
         {
-            int[][] before = Enumerable.Range(0, 3).Select(x => Enumerable.Range(0, 6).Select(y => Id(x, y)).ToArray()).ToArray();
+            int[][] before = Enumerable.Range(0, 3).Select(x => Enumerable.Range(0, 6).Select(y => GameRun.Cell(x, y)).ToArray()).ToArray();
             Tap(0, 1);
             GameRun.Wait(2);
             for (int x = 0; x < 3; x++)
             {
-                Assert.Equal(before[x][0], Id(x, 0));
-                for (int y = 1; y < 5; y++) Assert.Equal(before[x][y + 1], Id(x, y));
-                Assert.Contains(Id(x, 5), new[] { 10000, 10001, 10002, 10003 });
+                Assert.Equal(before[x][0], GameRun.Cell(x, 0));
+                for (int y = 1; y < 5; y++) Assert.Equal(before[x][y + 1], GameRun.Cell(x, y));
+                Assert.Contains(GameRun.Cell(x, 5), new[] { 10000, 10001, 10002, 10003 });
             }
             foreach (int[] c in All())                  // every egg shown where its cell is, as what it is
             {
                 Box box = BoxManager.GetInstance().all_box[c[0], c[1]];
-                Assert.Equal(Id(c[0], c[1]), box.Data.GetInt("ID"));
+                Assert.Equal(GameRun.Cell(c[0], c[1]), box.Data.GetInt("ID"));
                 Assert.Equal(BoxManager.GetInstance().all_back_box[c[0], c[1]].transform.localPosition, box.transform.localPosition);
             }
         }
@@ -177,15 +167,15 @@ public class JobsBTests
     {
         using (Level(4))
         {
-            Assert.Equal(20000, Id(6, 3));
+            Assert.Equal(20000, GameRun.Cell(6, 3));
             Tap(6, 3);
             Assert.Equal(Rect(0, 3, 6, 3), Empty());
             GameRun.Wait(2);
-            Assert.Equal(20001, Id(6, 5));
+            Assert.Equal(20001, GameRun.Cell(6, 5));
             Tap(6, 5);
             Assert.Equal(Rect(6, 0, 6, 6), Empty());
             GameRun.Wait(2);
-            Assert.Equal(20002, Id(5, 1));
+            Assert.Equal(20002, GameRun.Cell(5, 1));
             Tap(5, 1);
             Assert.Equal(Rect(4, 0, 6, 2), Empty());
         }
@@ -203,26 +193,26 @@ public class JobsBTests
             Assert.Equal(Cells(All().Where(c => c[0] == 1 || c[1] == 1 || c[0] >= 4 && c[1] <= 2)), Empty());
             GameRun.Wait(3);
 
-            int[] magic = All().First(c => Id(c[0], c[1]) == 20100);
-            Assert.Equal(20000, Id(magic[0], magic[1] + 1));
-            List<int[]> reds = All().Where(c => Id(c[0], c[1]) == 10000).ToList();
+            int[] magic = All().First(c => GameRun.Cell(c[0], c[1]) == 20100);
+            Assert.Equal(20000, GameRun.Cell(magic[0], magic[1] + 1));
+            List<int[]> reds = All().Where(c => GameRun.Cell(c[0], c[1]) == 10000).ToList();
             Tap(magic[0], magic[1]);                    // magic box + bomb: the eggs of the magic box's colour turn to line bombs
             GameRun.Wait(0.2f);
             Assert.Equal(0, Count(10000));
-            Assert.All(reds, c => Assert.Contains(Id(c[0], c[1]), new[] { 0, 20000, 20001 }));
-            Assert.Contains(reds, c => Id(c[0], c[1]) / 10 == 2000);
+            Assert.All(reds, c => Assert.Contains(GameRun.Cell(c[0], c[1]), new[] { 0, 20000, 20001 }));
+            Assert.Contains(reds, c => GameRun.Cell(c[0], c[1]) / 10 == 2000);
             GameRun.Wait(5);                            // and every bomb on the board goes off
-            Assert.DoesNotContain(All(), c => Id(c[0], c[1]) / 100 == 200);
+            Assert.DoesNotContain(All(), c => GameRun.Cell(c[0], c[1]) / 100 == 200);
         }
         using (Level(1, superMode: 1))                  // super mode: every group merges, two into a line bomb, more into a square one
         {
             Tap(1, 4);
             GameRun.Wait(2);
-            Assert.Equal(20002, Id(1, 4));
+            Assert.Equal(20002, GameRun.Cell(1, 4));
             Tap(0, 3);
             GameRun.Wait(2);
-            Assert.Contains(Id(0, 3), new[] { 20000, 20001 });
-            Assert.Equal(20002, Id(1, 3));              // fell beside it
+            Assert.Contains(GameRun.Cell(0, 3), new[] { 20000, 20001 });
+            Assert.Equal(20002, GameRun.Cell(1, 3));    // fell beside it
             Tap(0, 3);                                  // square + line bomb: three rows and three columns
             GameRun.Wait(0.2f);
             Assert.Equal(Cells(All().Where(c => c[0] <= 1 || c[1] >= 2 && c[1] <= 4)), Empty());
@@ -234,7 +224,7 @@ public class JobsBTests
     {
         using (Level(4))
         {
-            string blues = Cells(All().Where(c => Id(c[0], c[1]) == 10001).Append(new[] { 3, 4 }));
+            string blues = Cells(All().Where(c => GameRun.Cell(c[0], c[1]) == 10001).Append(new[] { 3, 4 }));
             int score = G.now_score;
             Tap(3, 4);
             Assert.Equal(blues, Empty());
@@ -266,12 +256,12 @@ public class JobsBTests
         {
             Assert.Equal(3, Count(30060));
             for (int turn = 1; turn < 5; turn++) TapGroup(30060, touch: false);
-            Assert.All(All().Where(c => Id(c[0], c[1]) == 30060), c => Assert.Equal(1, G.all_box_data[c[0], c[1]].evilmoves));
-            int[] evil = All().First(c => Id(c[0], c[1]) == 30060);
+            Assert.All(All().Where(c => GameRun.Cell(c[0], c[1]) == 30060), c => Assert.Equal(1, G.all_box_data[c[0], c[1]].evilmoves));
+            int[] evil = All().First(c => GameRun.Cell(c[0], c[1]) == 30060);
             Assert.Equal("1", BoxManager.GetInstance().all_box[evil[0], evil[1]].GetGameObject("txt_num").GetComponent<UnityEngine.UI.Text>().text);
             TapGroup(30060, touch: false);              // the fifth turn: each hatches into two new ones
             Assert.Equal(6, Count(30060));
-            Assert.All(All().Where(c => Id(c[0], c[1]) == 30060), c => Assert.Equal(5, G.all_box_data[c[0], c[1]].evilmoves));
+            Assert.All(All().Where(c => GameRun.Cell(c[0], c[1]) == 30060), c => Assert.Equal(5, G.all_box_data[c[0], c[1]].evilmoves));
             TapGroup(30060);                            // broken beside a popped group, and counted
             Assert.True(Count(30060) < 6);
             Assert.Equal(Math.Max(0, 3 - (6 - Count(30060))), Target(30060));
@@ -318,7 +308,7 @@ public class JobsBTests
     {
         using (Level(3))
         {
-            Assert.Equal(30050, Id(1, 2));
+            Assert.Equal(30050, GameRun.Cell(1, 2));
             int diamonds = PlayerModel.GetInstence().GetDiamond();
             Tap(1, 0);                                  // the pair below the gem
             GameRun.Wait(3);
@@ -356,7 +346,7 @@ public class JobsBTests
             Assert.Contains(All(), c => Group(c[0], c[1]).Count > 1);
             Assert.All(new[] { 10000, 10001, 10002, 10003 }, id => Assert.Equal(9, Count(id)));
             foreach (int[] c in All())
-                Assert.Equal(Id(c[0], c[1]), BoxManager.GetInstance().all_box[c[0], c[1]].Data.GetInt("ID"));
+                Assert.Equal(GameRun.Cell(c[0], c[1]), BoxManager.GetInstance().all_box[c[0], c[1]].Data.GetInt("ID"));
         }
     }
 }

@@ -13,18 +13,10 @@ public class JobsCTests
     /// (past the AD gift box if it shows).</summary>
     static void Play(int lv, params object[] records)
     {
-        for (int i = 0; i < records.Length; i += 3) RecordManager.SaveRecord((string)records[i], (string)records[i + 1], records[i + 2]);
-        Program.Start();
-        GameRun.ToMap();
-        GameRun.Click("Level_Item_btn_" + (lv - 1) % 8, lv.ToString());
-        GameRun.Click("btn_start");
-        GameRun.Wait(1.2f);
-        if (UIManager.GetUI<LevelInformationWindow>() != null) GameRun.Click("btn_AD_Close");
-        GameRun.Wait(2);
+        GameRun.StartOnMap(records);
+        GameRun.EnterLevel(lv);
         GameRun.Window<GameUIWindow>();
     }
-
-    static int Id(int x, int y) { var b = G.all_box_data[x, y]; return b.is_null ? 0 : b.Data.GetInt("ID"); }
 
     /// <summary>The board's egg ids, x-major (index = x * rows + y), 0 for an empty cell.</summary>
     static int[] Ids() { return G.all_box_data.Cast<Game.BoxData>().Select(b => b.is_null ? 0 : b.Data.GetInt("ID")).ToArray(); }
@@ -36,12 +28,12 @@ public class JobsCTests
         for (int x = 0; x < w; x++)
             for (int y = 0; y < h; y++)
             {
-                int id = Id(x, y);
+                int id = GameRun.Cell(x, y);
                 if (id == 0 || G.all_box_data[x, y].Data.GetInt("type") != 1) continue;
                 var g = new List<int[]> { new[] { x, y } };
                 for (int i = 0; i < g.Count; i++)
                     foreach (var n in new[] { new[] { g[i][0] + 1, g[i][1] }, new[] { g[i][0] - 1, g[i][1] }, new[] { g[i][0], g[i][1] + 1 }, new[] { g[i][0], g[i][1] - 1 } })
-                        if (n[0] >= 0 && n[0] < w && n[1] >= 0 && n[1] < h && Id(n[0], n[1]) == id && !g.Any(c => c[0] == n[0] && c[1] == n[1])) g.Add(n);
+                        if (n[0] >= 0 && n[0] < w && n[1] >= 0 && n[1] < h && GameRun.Cell(n[0], n[1]) == id && !g.Any(c => c[0] == n[0] && c[1] == n[1])) g.Add(n);
                 if (g.Count > 1 && ok(id, g)) return x + "|" + y;
             }
         return null;
@@ -225,28 +217,28 @@ public class JobsCTests
             Play(8, "PlayerInfo", "ClearStage", 7, "player_item", "301", 1, "player_item", "303", 1, "player_item", "304", 1, "player_item", "305", 1, "player_item", "306", 1);
             int[] before = Ids();
             UseItem("0|301", "2|2");
-            Assert.Equal(50000, Id(2, 2));
+            Assert.Equal(50000, GameRun.Cell(2, 2));
             Assert.Equal(1, before.Zip(Ids(), (a, b) => a != b).Count(d => d));
             GameRun.Wait(2);
             UseItem("2|303", "3|1");
             Assert.Equal(6, Ids().Count(i => i == 0));
-            Assert.All(Enumerable.Range(0, 6), y => Assert.Equal(0, Id(3, y)));
+            Assert.All(Enumerable.Range(0, 6), y => Assert.Equal(0, GameRun.Cell(3, y)));
             GameRun.Wait(2);
             int t = Array.IndexOf(Ids(), 10004);
             UseItem("3|304", t / 6 + "|" + t % 6);
-            Assert.Equal(20104, Id(t / 6, t % 6));
+            Assert.Equal(20104, GameRun.Cell(t / 6, t % 6));
             GameRun.Wait(2);
-            int egg = Id(1, 1);
+            int egg = GameRun.Cell(1, 1);
             UseItem("4|305", "1|1");
             GameRun.Click("btn_close");
             Assert.Equal(1, Item(305));
-            Assert.Equal(egg, Id(1, 1));
+            Assert.Equal(egg, GameRun.Cell(1, 1));
             Assert.Equal(-1, GameStatus.use_item);
             GameRun.Wait(0.5f);
             UseItem("4|305", "1|1");
             string paint = GameRun.Window<ChooseChangeToWindow>().GetGameObject("egg_0").GetComponent<UIClickListener>().m_pram;
             GameRun.Click("egg_0");
-            Assert.Equal(int.Parse(paint), Id(1, 1));
+            Assert.Equal(int.Parse(paint), GameRun.Cell(1, 1));
             GameRun.Wait(2);
             before = Ids();
             UseItem("5|306", "0|0");
@@ -288,7 +280,7 @@ public class JobsCTests
             Assert.Equal(power, G.dragon_power);
             Assert.False(GameRun.Active<GameUIWindow>("img_flash_bg"));
             GameRun.Wait(1);
-            string crate = Enumerable.Range(0, 7).Where(x => Id(x, 0) == 30001).Select(x => x + "|0").First();
+            string crate = Enumerable.Range(0, 7).Where(x => GameRun.Cell(x, 0) == 30001).Select(x => x + "|0").First();
             GameRun.Click("btn_useSkill");
             GameRun.Click("star_btn_click", crate);
             GameRun.Wait(2);

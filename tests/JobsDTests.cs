@@ -10,12 +10,10 @@ public class JobsDTests
     static PlayerModel P { get { return PlayerModel.GetInstence(); } }
 
     // A fresh player on the map, its records set up first
-    static GameRun Run(int seed = 1, Action records = null)
+    static GameRun Run(int seed = 1, params object[] records)
     {
         GameRun r = new GameRun(seed, false);
-        if (records != null) records();
-        Program.Start();
-        GameRun.ToMap();
+        GameRun.StartOnMap(records);
         return r;
     }
 
@@ -253,7 +251,7 @@ public class JobsDTests
     [Fact]
     public void SignIn_OncePerDayAndDay28WrapsToDay1()
     {
-        using (Run(1, () => RecordManager.SaveRecord("PlayerInfo", "last_signday", 27)))
+        using (Run(1, "PlayerInfo", "last_signday", 27))
         {
             Assert.Equal("第28天", GameRun.Text<SignInWindow>("txt_day"));
             GameRun.Click("btn_signin");
@@ -272,11 +270,7 @@ public class JobsDTests
     [Fact]
     public void Ads_CooldownAndDailyCountGateTheReward()
     {
-        using (Run(1, () =>
-        {
-            RecordManager.SaveRecord("PlayerInfo", "ADHealthPowerDay", DateTime.Now.ToString("d"));
-            RecordManager.SaveRecord("PlayerInfo", "ADHealthPowerDayRem", 1);
-        }))
+        using (Run(1, "PlayerInfo", "ADHealthPowerDay", DateTime.Now.ToString("d"), "PlayerInfo", "ADHealthPowerDayRem", 1))
         {
             GameRun.Click("btn_ad");
             Assert.Equal(10, P.GetDiamond());

@@ -44,15 +44,6 @@ public class JobsETests
         return Under(GameRun.Window<T>().GetGameObject(parent), name).activeInHierarchy;
     }
 
-    /// <summary>Starts with records prepared as a player would have them, then goes to the map.</summary>
-    static void StartAt(params object[] tableKeyValue)
-    {
-        for (int i = 0; i < tableKeyValue.Length; i += 3)
-            RecordManager.SaveRecord((string)tableKeyValue[i], (string)tableKeyValue[i + 1], tableKeyValue[i + 2]);
-        Program.Start();
-        GameRun.ToMap();
-    }
-
     static void OpenDragonDen()
     {
         // LevelWindow.ShowDragonButton always hides btn_little_dragon (first commit): shown here as a build showing it
@@ -66,7 +57,7 @@ public class JobsETests
     {
         using (new GameRun(1, start: false))
         {
-            StartAt("player_dragon", "10000", 1, "player_dragon", "10002", 2, "player_item", "1", 40);
+            GameRun.StartOnMap("player_dragon", "10000", 1, "player_dragon", "10002", 2, "player_item", "1", 40);
             OpenDragonDen();
             Assert.Null(UIManager.GetUI<ShopBarWindow>());
             Assert.True(Active<DragonWindow>("DragonHead2", "img_head") && !Active<DragonWindow>("DragonHead3", "img_head"));
@@ -101,7 +92,7 @@ public class JobsETests
     {
         using (new GameRun(1, start: false))
         {
-            StartAt("player_dragon", "10001", 2, "player_dragon", "10003", 3, "player_item", "1", 59);
+            GameRun.StartOnMap("player_dragon", "10001", 2, "player_dragon", "10003", 3, "player_item", "1", 59);
             OpenDragonDen();
             Assert.Equal("60", GameRun.Text<DragonWindow>("txt_riseNum"));
             GameRun.Click("btn_rise");
@@ -134,7 +125,7 @@ public class JobsETests
     {
         using (new GameRun(3, start: false))
         {
-            StartAt("PlayerInfo", "ClearStage", 19);
+            GameRun.StartOnMap("PlayerInfo", "ClearStage", 19);
             Assert.Equal("3", GameRun.Text<LevelWindow>("txt_endLessNum"));
             GameRun.Click("btn_limited");
             GameRun.Wait(2);
@@ -169,7 +160,7 @@ public class JobsETests
     {
         using (new GameRun(1, start: false))
         {
-            StartAt("PlayerInfo", "ClearStage", 18);
+            GameRun.StartOnMap("PlayerInfo", "ClearStage", 18);
             GameRun.Click("btn_limited");
             GameRun.Wait(1);
             Assert.Equal("20关后解锁", GameRun.Text<AlterWindow>("txt_content"));
@@ -222,7 +213,7 @@ public class JobsETests
     {
         using (new GameRun(1, start: false))
         {
-            StartAt("player_item", "106", 2, "player_item", "107", 4, "stage_star", "7001", 1);
+            GameRun.StartOnMap("player_item", "106", 2, "player_item", "107", 4, "stage_star", "7001", 1);
             GameRun.Click("btn_Hallowmas");
             GameRun.Wait(1);
             Assert.Equal("2", GameRun.Text<HallowmasWindow>("txt_pumpkin"));
@@ -251,7 +242,7 @@ public class JobsETests
     {
         using (new GameRun(1, start: false))
         {
-            StartAt("stage_star", "7001", 1);
+            GameRun.StartOnMap("stage_star", "7001", 1);
             GameRun.Click("btn_Hallowmas");
             GameRun.Wait(1);
             GameRun.Click("img_gift", "1");
@@ -287,7 +278,7 @@ public class JobsETests
     {
         using (new GameRun(1, start: false))
         {
-            StartAt("player_item", "100", 300, "achievement", "rec_diamond", 170);
+            GameRun.StartOnMap("player_item", "100", 300, "achievement", "rec_diamond", 170);
             Assert.False(GameRun.Active<LevelWindow>("img_achievement"));
             GameRun.Click("btn_shop");
             GameRun.Wait(1);
@@ -318,7 +309,7 @@ public class JobsETests
     {
         using (new GameRun(1, start: false))
         {
-            StartAt();
+            GameRun.StartOnMap();
             AchievementModel.SetAchievementVal(4, "rec_endless_max_stage", 1);
             AchievementModel.SetAchievementVal(3, "rec_normal_step", 60);
             Assert.False(AchievementModel.HaveAchievement());
