@@ -55,11 +55,7 @@ public class JobsATests
     {
         using (new GameRun(1, start: false))
         {
-            RecordManager.SaveRecord("stage_star", "1", 3);
-            RecordManager.SaveRecord("stage_star", "2", 1);
-            RecordManager.SaveRecord("PlayerInfo", "ClearStage", 2);
-            Program.Start();
-            GameRun.ToMap();
+            GameRun.StartOnMap("stage_star", "1", 3, "stage_star", "2", 1, "PlayerInfo", "ClearStage", 2);
             Assert.Equal("1", Map("txt_num_0_1_0").GetComponent<UnityEngine.UI.Text>().text);
             Assert.Equal("8", Map("txt_num_0_1_7").GetComponent<UnityEngine.UI.Text>().text);
             Assert.True(Map("start_on_0_2_0").activeInHierarchy);
@@ -82,11 +78,7 @@ public class JobsATests
     {
         using (new GameRun(1, start: false))
         {
-            RecordManager.SaveRecord("player_item", "302", 2);
-            RecordManager.SaveRecord("stage_star", "1", 2);
-            RecordManager.SaveRecord("PlayerInfo", "ClearStage", 1);
-            Program.Start();
-            GameRun.ToMap();
+            GameRun.StartOnMap("player_item", "302", 2, "stage_star", "1", 2, "PlayerInfo", "ClearStage", 1);
             GameRun.Click("Level_Item_btn_0", "1");
             GameRun.Wait(0.5f);
             Assert.Equal("关卡 1", GameRun.Text<LevelInformationWindow>("txt_lv"));
@@ -148,11 +140,7 @@ public class JobsATests
     {
         using (new GameRun(1, start: false))
         {
-            RecordManager.SaveRecord("PlayerInfo", "HealthPower", 3);
-            RecordManager.SaveRecord("PlayerInfo", "HealthTime", Stamp() - 650);
-            RecordManager.SaveRecord("player_item", "100", 25);
-            Program.Start();
-            GameRun.ToMap();
+            GameRun.StartOnMap("PlayerInfo", "HealthPower", 3, "PlayerInfo", "HealthTime", Stamp() - 650, "player_item", "100", 25);
             Assert.Equal("4", Bar("txt_power_num"));
             Assert.Equal("25", Bar("txt_diamond_num"));
             Assert.StartsWith("09 : ", Bar("txt_time"));
@@ -202,10 +190,7 @@ public class JobsATests
     {
         using (new GameRun(1, start: false))
         {
-            RecordManager.SaveRecord("PlayerInfo", "MusicVolume", 0.6f);
-            RecordManager.SaveRecord("PlayerInfo", "SoundVolume", 0.4f);
-            Program.Start();
-            GameRun.ToMap();
+            GameRun.StartOnMap("PlayerInfo", "MusicVolume", 0.6f, "PlayerInfo", "SoundVolume", 0.4f);
             AudioSource music = Playing("mainMusic");
             Assert.True(music.loop);
             float v = music.volume;
@@ -276,11 +261,7 @@ public class JobsATests
     {
         using (new GameRun(1, start: false))
         {
-            RecordManager.SaveRecord("PlayerInfo", "HealthPower", 0);
-            RecordManager.SaveRecord("PlayerInfo", "HealthTime", Stamp());
-            RecordManager.SaveRecord("player_item", "100", 45);
-            Program.Start();
-            GameRun.ToMap();
+            GameRun.StartOnMap("PlayerInfo", "HealthPower", 0, "PlayerInfo", "HealthTime", Stamp(), "player_item", "100", 45);
             GameRun.Click("Level_Item_btn_0", "1");
             GameRun.Wait(0.5f);
             GameRun.Click("btn_start");
@@ -308,8 +289,7 @@ public class JobsATests
             {
                 RecordManager.SaveRecord("CustonInfo", "first_charge", 1);
                 if (signedToday) RecordManager.SaveRecord("PlayerInfo", "last_signday_string", DateTime.Now.ToString("d"));
-                Program.Start();
-                GameRun.ToMap();
+                GameRun.StartOnMap();
                 Assert.Null(UIManager.GetUI<FirstChargeWindow>());
                 Assert.Equal(!signedToday, UIManager.GetUI<SignInWindow>() != null);
             }
