@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Object, GameObject, Component, Behaviour, MonoBehaviour,
-// Transform, RectTransform, Coroutine and yield instructions): a plain object tree with components.
+// Transform, RectTransform, WaitForEndOfFrame): a plain object tree with components and coroutines.
 // The lifecycle (Awake, OnEnable, Start, Update, ...) is driven by Engine (Engine.cs).
 using System;
 using System.Collections;
@@ -17,7 +17,7 @@ namespace UnityEngine
         public virtual string name { get { return m_name; } set { m_name = value; } }
         public int GetInstanceID() { return m_id; }
 
-        public static void Destroy(Object obj, float t = 0f) { Engine.DestroyLater(obj, t); }
+        public static void Destroy(Object obj) { Engine.DestroyLater(obj); }
         public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
         // Unity's null semantics: a destroyed object equals null and is false.
@@ -43,6 +43,7 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
 
         public GameObject() : this("New Game Object") { }
+        // components: typeof(RectTransform) gives a RectTransform instead of a Transform (the callers pass no other).
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -50,7 +51,6 @@ namespace UnityEngine
             transform.m_go = this;
             m_components.Add(transform);
             Engine.s_roots.Add(this);
-            foreach (Type t in components) AddComponent(t);
         }
 
         public bool activeSelf { get { return m_active; } }
@@ -69,11 +69,6 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type)
         {
-            if (typeof(Transform).IsAssignableFrom(type))
-            {
-                if (!type.IsInstanceOfType(transform)) throw new ArgumentException(name + ": a RectTransform is given by new GameObject(name, typeof(RectTransform))");
-                return transform;
-            }
             Component c = (Component)Activator.CreateInstance(type, true);
             c.m_go = this;
             m_components.Add(c);
@@ -97,9 +92,9 @@ namespace UnityEngine
             foreach (Component c in m_components) if (c is T t) list.Add(t);
             return list.ToArray();
         }
-        public T GetComponentInChildren<T>(bool includeInactive = false)
+        public T GetComponentInChildren<T>()
         {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
+            T[] all = GetComponentsInChildren<T>();
             return all.Length > 0 ? all[0] : default(T);
         }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -129,7 +124,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return m_go.GetComponent<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return m_go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_go.GetComponentsInChildren<T>(includeInactive); }
     }
 
@@ -154,61 +148,46 @@ namespace UnityEngine
         internal readonly List<Coroutine> m_routines = new List<Coroutine>();
 
         // Runs the routine up to its first yield now; Engine.Update resumes it.
-        public Coroutine StartCoroutine(IEnumerator routine)
+        public void StartCoroutine(IEnumerator routine)
         {
             if (m_go == null || !m_go.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
-                return null;
+                return;
             }
             Coroutine c = new Coroutine(this, routine);
             m_routines.Add(c);
             c.Step();
-            return c;
         }
-        public void StopAllCoroutines()
+        internal void StopAllCoroutines()
         {
             foreach (Coroutine c in m_routines) c.m_done = true;
             m_routines.Clear();
         }
     }
 
-    public class YieldInstruction { }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float m_seconds;
-        public WaitForSeconds(float seconds) { m_seconds = seconds; }
-    }
+    public sealed class WaitForEndOfFrame { }
 
-    // A running IEnumerator: `null` / WaitForEndOfFrame resume next frame, WaitForSeconds after that
-    // much Time.time.
-    public sealed class Coroutine : YieldInstruction
+    // A running IEnumerator: whatever it yields (`null`, WaitForEndOfFrame), it resumes next frame.
+    sealed class Coroutine
     {
         readonly MonoBehaviour m_owner;
         readonly IEnumerator m_routine;
         internal bool m_done;
         int m_frame;
-        float m_until;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { m_owner = owner; m_routine = routine; }
 
-        internal bool Ready
-        {
-            get { return !m_done && Engine.s_frame > m_frame && Time.time >= m_until; }
-        }
+        internal bool Ready { get { return !m_done && Engine.s_frame > m_frame; } }
 
         internal void Step()
         {
-            m_until = 0f;
             m_frame = Engine.s_frame;
             if (!m_routine.MoveNext())
             {
                 m_done = true;
                 m_owner.m_routines.Remove(this);
-                return;
             }
-            if (m_routine.Current is WaitForSeconds w) m_until = Time.time + w.m_seconds;
         }
     }
 
@@ -263,10 +242,9 @@ namespace UnityEngine
 
         public void SetAsLastSibling()
         {
-            List<Transform> siblings = m_parent != null ? m_parent.m_children : null;
-            if (siblings == null) return;
-            siblings.Remove(this);
-            siblings.Add(this);
+            if (m_parent == null) return;
+            m_parent.m_children.Remove(this);
+            m_parent.m_children.Add(this);
         }
 
         public IEnumerator GetEnumerator() { return m_children.ToArray().GetEnumerator(); }

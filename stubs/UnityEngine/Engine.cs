@@ -14,7 +14,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> s_roots = new List<GameObject>();
         static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
-        static readonly List<KeyValuePair<Object, float>> s_pending = new List<KeyValuePair<Object, float>>();
+        static readonly List<Object> s_pending = new List<Object>();
         static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
         internal static int s_frame;
 
@@ -23,11 +23,11 @@ namespace UnityEngine
         public static event Action Resetting;
 
         public static IEnumerable<GameObject> Roots { get { return s_roots.ToArray(); } }
-        public static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+        public static string ResourcesPath { get; } = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static string PersistentDataPath { get; set; } =
             Environment.GetEnvironmentVariable("DRAGONEGG_SAVE_DIR") ?? Path.Combine(Path.GetTempPath(), "dragonegg-save");
 
-        // One frame: Start, Update, coroutines, LateUpdate, FrameTick, then the Destroy()s that are due.
+        // One frame: Start, Update, coroutines, LateUpdate, FrameTick, then the Destroy()s of the frame.
         public static void Update(float dt)
         {
             s_frame++;
@@ -46,8 +46,9 @@ namespace UnityEngine
             foreach (MonoBehaviour b in list)
                 if (b.m_on && b.m_started) Call(b, "LateUpdate");
             FrameTick?.Invoke();
-            foreach (KeyValuePair<Object, float> p in s_pending.ToArray())
-                if (p.Value <= Time.time) { s_pending.Remove(p); DestroyNow(p.Key); }
+            Object[] pending = s_pending.ToArray();
+            s_pending.Clear();
+            foreach (Object o in pending) DestroyNow(o);
         }
 
         public static void Quit()
@@ -57,20 +58,14 @@ namespace UnityEngine
             Quitting?.Invoke();
         }
 
-        // A tap on go: its Button's onClick and every IPointerClickHandler on it. False if nothing took it.
-        public static bool Click(GameObject go)
+        // A tap on go: its Button's onClick and every IPointerClickHandler on it.
+        public static void Click(GameObject go)
         {
-            if (!go || !go.activeInHierarchy) return false;
-            bool taken = false;
+            if (!go || !go.activeInHierarchy) return;
             Button button = go.GetComponent<Button>();
-            if (button != null && button.enabled) { button.onClick.Invoke(); taken = true; }
+            if (button != null && button.enabled) button.onClick.Invoke();
             foreach (IPointerClickHandler h in go.GetComponents<IPointerClickHandler>())
-            {
-                if (h is Behaviour be && (!be.enabled || be.m_destroyed)) continue;
-                h.OnPointerClick(new PointerEventData());
-                taken = true;
-            }
-            return taken;
+                if (!(h is Behaviour be && (!be.enabled || be.m_destroyed))) h.OnPointerClick(new PointerEventData());
         }
 
         // Destroys everything and starts time again (tests, between runs).
@@ -109,9 +104,9 @@ namespace UnityEngine
             if (!mb.gameObject.activeInHierarchy) mb.StopAllCoroutines();
         }
 
-        internal static void DestroyLater(Object obj, float t)
+        internal static void DestroyLater(Object obj)
         {
-            if (!ReferenceEquals(obj, null)) s_pending.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+            if (!ReferenceEquals(obj, null)) s_pending.Add(obj);
         }
 
         // OnDisable then OnDestroy for every behaviour in the tree (the tree still whole), then all are gone.
@@ -208,19 +203,16 @@ namespace UnityEngine
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
     }
 
-    // Files under Engine.ResourcesPath, by path without extension: .txt -> TextAsset, .png -> blank Texture2D,
-    // .wav/.ogg/.mp3 -> AudioClip. Null when there is no such file.
+    // Files under Engine.ResourcesPath, by path without extension: .txt -> TextAsset, .png -> blank Texture2D.
+    // Null when there is no such file.
     public static class Resources
     {
-        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
         public static Object Load(string path)
         {
             string file = Path.Combine(Engine.ResourcesPath, path);
             string n = Path.GetFileName(path);
             if (File.Exists(file + ".txt")) return new TextAsset(File.ReadAllText(file + ".txt")) { name = n };
             if (File.Exists(file + ".png")) return new Texture2D(1, 1) { name = n };
-            foreach (string ext in new[] { ".wav", ".ogg", ".mp3" })
-                if (File.Exists(file + ext)) return new AudioClip { name = n };
             return null;
         }
     }

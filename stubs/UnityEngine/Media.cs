@@ -24,25 +24,14 @@ namespace UnityEngine
         }
     }
 
-    public class AudioClip : Object
-    {
-        internal AudioClip() { }
-        public float length { get; internal set; }
-    }
+    public class AudioClip : Object { }
 
-    // Playing lasts the clip's length (for ever when looping), in simulated time.
+    // The clip it holds is the one playing.
     public class AudioSource : Behaviour
     {
-        float m_start;
-        bool m_playing;
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        public void Play() { m_playing = true; m_start = Time.time; }
-        public bool isPlaying
-        {
-            get { return m_playing && clip != null && (loop || Time.time < m_start + clip.length); }
-        }
     }
 
     public class AnimationClip : Object { }

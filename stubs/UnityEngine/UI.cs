@@ -22,18 +22,17 @@ namespace UnityEngine.UI
         public float fillAmount { get; set; } = 1f;
     }
 
-    // value stays within minValue..maxValue; a change raises onValueChanged.
+    // value stays within 0..1; a change raises onValueChanged.
     public class Slider : MonoBehaviour
     {
         float m_value;
-        public float minValue = 0f, maxValue = 1f;
         public UnityEvent<float> onValueChanged { get; } = new UnityEvent<float>();
         public float value
         {
             get { return m_value; }
             set
             {
-                float v = Mathf.Min(maxValue, Mathf.Max(minValue, value));
+                float v = Mathf.Min(1f, Mathf.Max(0f, value));
                 if (v == m_value) return;
                 m_value = v;
                 onValueChanged.Invoke(v);
@@ -61,7 +60,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> m_calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { m_calls.Add(call); }
-        public void RemoveListener(UnityAction call) { m_calls.Remove(call); }
         public void RemoveAllListeners() { m_calls.Clear(); }
         public void Invoke() { foreach (UnityAction a in m_calls.ToArray()) a(); }
     }
@@ -70,7 +68,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> m_calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { m_calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { m_calls.Remove(call); }
         public void RemoveAllListeners() { m_calls.Clear(); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in m_calls.ToArray()) a(arg0); }
     }

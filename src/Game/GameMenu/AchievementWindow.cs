@@ -26,18 +26,19 @@ public class AchievementWindow : UIWindowBase
 
     private void UpdateItems()
     {
-        List<string> ids = AchievementModel.GetData().TableIDs;
-        for (int i = 0; i < ids.Count; i++)
+        DataTable t = AchievementModel.GetData();
+        for (int i = 0; i < t.TableIDs.Count; i++)
         {
-            SingleData s = AchievementModel.GetData().GetLineFromKey(ids[i]);
+            string id = t.TableIDs[i];
+            SingleData s = t.GetLineFromKey(id);
             SingleData reward = PlayerModel.GetInstence().GetItemData().GetLineFromKey(s.GetString("item_id"));
             int target = s.GetInt("target");
             items[i].SetText("txt_name", s.GetString("name"));
-            items[i].SetText("txt_val", Mathf.Min(AchievementModel.GetAchievementVal(ids[i]), target) + "/" + target);
+            items[i].SetText("txt_val", Mathf.Min(AchievementModel.GetAchievementVal(id), target) + "/" + target);
             UGUITool.set_icon(items[i].GetImage("img_icon"), reward.GetString("icon"));
             items[i].SetText("txt_num", "x" + s.GetInt("item_num"));
-            items[i].SetActive("btn_get", AchievementModel.CanGet(ids[i]));
-            items[i].SetActive("txt_got", AchievementModel.IsGot(ids[i]));
+            items[i].SetActive("btn_get", AchievementModel.CanGet(id));
+            items[i].SetActive("txt_got", AchievementModel.IsGot(id));
         }
     }
 

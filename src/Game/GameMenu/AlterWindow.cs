@@ -17,10 +17,6 @@ public class AlterWindow : UIWindowBase
     public override void OnClose()
     {
         RemoveAllListener();
-        _serial++;
-        _ok = null;
-        _cancel = null;
-        _apay = null;
     }
 
     /// <param name="time">大于0时 time 秒后自动关闭</param>
@@ -69,28 +65,25 @@ public class AlterWindow : UIWindowBase
 
     private void Btn_ok(InputUIOnClickEvent e)
     {
-        AlterManager.AMfun ok = _ok;
         UIManager.CloseUIWindow(this);
-        if (ok != null)
+        if (_ok != null)
         {
-            ok();
+            _ok();
         }
     }
 
     private void Btn_cancel(InputUIOnClickEvent e)
     {
-        AlterManager.AMfun cancel = _cancel;
         UIManager.CloseUIWindow(this);
-        if (cancel != null)
+        if (_cancel != null)
         {
-            cancel();
+            _cancel();
         }
     }
 
     private void Btn_buy(InputUIOnClickEvent e)
     {
-        AlterManager.AMfun_1 apay = _apay;
         UIManager.CloseUIWindow(this);
-        apay(int.Parse(e.m_pram));
+        _apay(int.Parse(e.m_pram));
     }
 }

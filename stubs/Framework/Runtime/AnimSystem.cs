@@ -1,7 +1,8 @@
 // Replacement for the app framework's AnimSystem: tweens of position, anchored position, scale, rotation, alpha and
 // colour over the engine's simulated time (stepped on Engine.FrameTick, cleared on Engine.Resetting), eased by
 // InterpType, after a delay. A run goes from -> to (from null: the value when the run starts); RepeatType.PingPang
-// runs back and forth repeatCount times (-1: until stopped). The callback gets its args after each run.
+// runs back and forth repeatCount times (-1: until stopped). The callback gets its args after each run. The simulated
+// clock has no time scale, so isIgnoreTimeScale changes nothing.
 // The methods whose first parameter is `this GameObject` are also the GameObject extension forms.
 using System;
 using System.Collections.Generic;
@@ -69,14 +70,14 @@ public static class AnimSystem
         return Add(animObject, delayTime, time, interp, repeatType, repeatCount, null, null, Vectors(from, to, () => t.localScale, v => t.localScale = v));
     }
 
-    // Euler angles: localEulerAngles when isLocal, else eulerAngles.
+    // localEulerAngles (isLocal: the callers pass true).
     public static AnimData Rotate(this GameObject animObject, Vector3? from, Vector3 to, float time = 0.5f, float delayTime = 0,
         bool isLocal = true, InterpType interp = InterpType.Default, bool isIgnoreTimeScale = false, RepeatType repeatType = RepeatType.Once,
         int repeatCount = -1, AnimCallBack callBack = null)
     {
         Transform t = animObject.transform;
-        return Add(animObject, delayTime, time, interp, repeatType, repeatCount, callBack, null, Vectors(from, to,
-            () => isLocal ? t.localEulerAngles : t.eulerAngles, v => { if (isLocal) t.localEulerAngles = v; else t.eulerAngles = v; }));
+        return Add(animObject, delayTime, time, interp, repeatType, repeatCount, callBack, null,
+            Vectors(from, to, () => t.localEulerAngles, v => t.localEulerAngles = v));
     }
 
     // Alpha of the Graphics (Image, Text) and SpriteRenderers on the object, and on its children when isChild.
@@ -97,9 +98,9 @@ public static class AnimSystem
 
     public static AnimData UguiColor(GameObject animObject, Color? from, Color to, float time = 0.5f, float delayTime = 0,
         InterpType interp = InterpType.Default, bool isChild = true, bool isIgnoreTimeScale = false, RepeatType repeatType = RepeatType.Once,
-        int repeatCount = -1, AnimCallBack callBack = null, params object[] args)
+        int repeatCount = -1, AnimCallBack callBack = null)
     {
-        return Add(animObject, delayTime, time, interp, repeatType, repeatCount, callBack, args, Colors(animObject, isChild, c => from ?? c, c => to));
+        return Add(animObject, delayTime, time, interp, repeatType, repeatCount, callBack, null, Colors(animObject, isChild, c => from ?? c, c => to));
     }
 
     // World position along a quadratic bezier (PathType.Bezier2). bezierContral = {side, along}: the control point
@@ -117,19 +118,18 @@ public static class AnimSystem
         });
     }
 
-    // isCallBack: call the stopped tweens' callbacks.
+    // isCallBack (both forms): the callers pass false; it is not used.
     public static void StopAnim(this GameObject animObject, bool isCallBack = false)
     {
-        foreach (AnimData a in s_anims.FindAll(a => ReferenceEquals(a.m_animObject, animObject))) StopAnim(a, isCallBack);
+        foreach (AnimData a in s_anims.FindAll(a => ReferenceEquals(a.m_animObject, animObject))) StopAnim(a);
     }
 
     // animData may be null (GameUIWindow.ShowDarkBg stops a flash that may not have started)
     public static void StopAnim(AnimData animData, bool isCallBack = false)
     {
-        if (animData == null || animData.m_isDone) return;
+        if (animData == null) return;
         animData.m_isDone = true;
         s_anims.Remove(animData);
-        if (isCallBack && animData.m_callBack != null) animData.m_callBack(animData.m_args);
     }
 
     static AnimData Add(GameObject animObject, float delayTime, float time, InterpType interp, RepeatType repeatType, int repeatCount,
@@ -160,7 +160,7 @@ public static class AnimSystem
                 set += p =>
                 {
                     Color v = new Color(a.r + (b.r - a.r) * p, a.g + (b.g - a.g) * p, a.b + (b.b - a.b) * p, a.a + (b.a - a.a) * p);
-                    if (g != null) g.color = v; else if (r != null) r.color = v;
+                    if (g != null) g.color = v; else if (r != null) r.color = v;    // a destroyed one equals null
                 };
             }
             return set;

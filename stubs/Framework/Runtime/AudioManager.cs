@@ -1,7 +1,6 @@
 // Replacement for the app framework's AudioManager: music and sounds by name on AudioSources of a framework-owned
-// GameObject "AudioManager". A clip is the AudioClip of that name under Resources, or a blank placeholder clip of
-// that name when the game ships no such sound. Nothing is heard: the sources hold what plays and how loud.
-using System;
+// GameObject "AudioManager". A clip is a blank placeholder clip of that name (the game ships no sounds).
+// Nothing is heard: the sources hold what plays and how loud.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -29,13 +28,7 @@ public static class AudioManager
     public static AudioClip GetAudioClip(string name)
     {
         AudioClip clip;
-        if (!s_clips.TryGetValue(name, out clip))
-        {
-            // the engine's AudioClip has no public constructor: the placeholder is made as Resources.Load makes one
-            clip = Resources.Load<AudioClip>(name) ?? (AudioClip)Activator.CreateInstance(typeof(AudioClip), true);
-            clip.name = name;
-            s_clips[name] = clip;
-        }
+        if (!s_clips.TryGetValue(name, out clip)) s_clips[name] = clip = new AudioClip { name = name };
         return clip;
     }
 
@@ -70,6 +63,5 @@ public static class AudioManager
         source.clip = GetAudioClip(name);
         source.loop = isLoop;
         source.volume = volume;
-        source.Play();
     }
 }

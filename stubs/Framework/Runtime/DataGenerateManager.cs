@@ -30,10 +30,7 @@ public static class DataGenerateManager<T> where T : new()
     static object Read(SingleData line, Type type, string column)
     {
         if (type == typeof(int)) return line.GetInt(column);
-        if (type == typeof(float)) return line.GetFloat(column);
         if (type == typeof(bool)) return line.GetBool(column);
-        if (type == typeof(int[])) return line.GetIntArray(column);
-        if (type == typeof(string[])) return line.GetStringArray(column);
         return line.GetString(column);
     }
 }

@@ -7,36 +7,30 @@ public delegate void EventHandle(params object[] args);
 
 public static class GlobalEvent
 {
-    class Listener { public EventHandle m_handle; public bool m_isUseOnce; }
-
-    static readonly Dictionary<Enum, List<Listener>> s_events = new Dictionary<Enum, List<Listener>>();
+    static readonly Dictionary<Enum, List<EventHandle>> s_events = new Dictionary<Enum, List<EventHandle>>();
 
     static GlobalEvent()
     {
         Engine.Resetting += s_events.Clear;
     }
 
-    // isUseOnce: the handle is removed after the first dispatch it receives.
+    // isUseOnce: the callers pass false; it is not used.
     public static void AddEvent(Enum type, EventHandle handle, bool isUseOnce = false)
     {
-        if (!s_events.ContainsKey(type)) s_events[type] = new List<Listener>();
-        s_events[type].Add(new Listener { m_handle = handle, m_isUseOnce = isUseOnce });
+        if (!s_events.ContainsKey(type)) s_events[type] = new List<EventHandle>();
+        s_events[type].Add(handle);
     }
 
     public static void RemoveEvent(Enum type, EventHandle handle)
     {
-        if (s_events.ContainsKey(type)) s_events[type].RemoveAll(l => l.m_handle == handle);
+        if (s_events.ContainsKey(type)) s_events[type].RemoveAll(h => h == handle);
     }
 
     public static void DispatchEvent(Enum type, params object[] args)
     {
         if (!s_events.ContainsKey(type)) return;
-        List<Listener> list = s_events[type];
-        foreach (Listener l in list.ToArray())
-        {
-            if (!list.Contains(l)) continue;    // removed by an earlier handler of this dispatch
-            if (l.m_isUseOnce) list.Remove(l);
-            l.m_handle(args);
-        }
+        List<EventHandle> list = s_events[type];
+        foreach (EventHandle h in list.ToArray())
+            if (list.Exists(x => ReferenceEquals(x, h))) h(args);    // not removed by an earlier handler of this dispatch
     }
 }

@@ -7,13 +7,13 @@ public delegate void TimerCallBack(params object[] objs);
 
 public class TimerEvent
 {
-    public string m_timerName;
-    public float m_space;        // seconds between calls
-    public int m_count;          // calls left; at or below 0: until destroyed
-    public float m_nextTime;     // Time.time of the next call
-    public bool m_isDone;
-    public TimerCallBack m_callBack;
-    public object[] m_objs;
+    internal string m_timerName;
+    internal float m_space;        // seconds between calls
+    internal int m_count;          // calls left; at or below 0: until destroyed
+    internal float m_nextTime;     // Time.time of the next call
+    internal bool m_isDone;
+    internal TimerCallBack m_callBack;
+    internal object[] m_objs;
 }
 
 public static class Timer

@@ -6,27 +6,26 @@ using UnityEngine;
 public static class GameObjectManager
 {
     static readonly Dictionary<string, List<GameObject>> s_pool = new Dictionary<string, List<GameObject>>();
-    static readonly List<KeyValuePair<GameObject, float>> s_later = new List<KeyValuePair<GameObject, float>>();
     static GameObject s_root;
 
     static GameObjectManager()
     {
-        Engine.FrameTick += Tick;
-        Engine.Resetting += () => { s_pool.Clear(); s_later.Clear(); };
+        Engine.Resetting += s_pool.Clear;
     }
 
     // A pooled object of that view, or a new one, under parent (null: a root object).
     public static GameObject CreateGameObjectByPool(string name, GameObject parent = null, bool isSetActive = true)
     {
+        Transform p = parent == null ? null : parent.transform;
         List<GameObject> list;
-        GameObject go = null;
+        GameObject go;
         if (s_pool.TryGetValue(name, out list) && list.Count > 0)
         {
             go = list[list.Count - 1];
             list.RemoveAt(list.Count - 1);
-            go.transform.SetParent(parent == null ? null : parent.transform, false);
+            go.transform.SetParent(p, false);
         }
-        else go = ViewLoader.Build(name, parent == null ? null : parent.transform);
+        else go = ViewLoader.Build(name, p);
         go.SetActive(isSetActive);
         return go;
     }
@@ -48,12 +47,6 @@ public static class GameObjectManager
     // Back to the pool after delay seconds.
     public static void DestroyGameObjectByPool(GameObject go, float delay)
     {
-        s_later.Add(new KeyValuePair<GameObject, float>(go, Time.time + delay));
-    }
-
-    static void Tick()
-    {
-        foreach (KeyValuePair<GameObject, float> p in s_later.ToArray())
-            if (p.Value <= Time.time) { s_later.Remove(p); DestroyGameObjectByPool(p.Key); }
+        Timer.DelayCallBack(delay, o => DestroyGameObjectByPool(go));
     }
 }

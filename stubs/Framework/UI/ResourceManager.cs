@@ -10,7 +10,6 @@ public static class ResourceManager
 {
     static readonly Dictionary<string, Object> s_loaded = new Dictionary<string, Object>();
     static Dictionary<string, string> s_paths;
-    static string s_root;
 
     static ResourceManager() { Engine.Resetting += s_loaded.Clear; }
 
@@ -19,15 +18,14 @@ public static class ResourceManager
     {
         Object o;
         if (s_loaded.TryGetValue(name, out o)) return o;
-        if (s_paths == null || s_root != Engine.ResourcesPath)
+        if (s_paths == null)
         {
-            s_root = Engine.ResourcesPath;
             s_paths = new Dictionary<string, string>();
-            List<string> files = new List<string>(Directory.GetFiles(s_root, "*", SearchOption.AllDirectories));
+            List<string> files = new List<string>(Directory.GetFiles(Engine.ResourcesPath, "*", SearchOption.AllDirectories));
             files.Sort(StringComparer.Ordinal);
             foreach (string f in files)
             {
-                string rel = Path.GetRelativePath(s_root, f);
+                string rel = Path.GetRelativePath(Engine.ResourcesPath, f);
                 rel = Path.Combine(Path.GetDirectoryName(rel), Path.GetFileNameWithoutExtension(rel)).Replace('\\', '/');
                 if (!s_paths.ContainsKey(Path.GetFileName(rel))) s_paths[Path.GetFileName(rel)] = rel;
             }

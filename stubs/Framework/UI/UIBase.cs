@@ -65,18 +65,13 @@ public class UIBase : MonoBehaviour
             if (b is Button || b is UIClickListener) b.enabled = enabled;
     }
 
-    // World position, or the local one.
-    public Vector3 GetPosition(string name, bool islocal = false)
-    {
-        Transform t = GetGameObject(name).transform;
-        return islocal ? t.localPosition : t.position;
-    }
+    // World position (islocal: the callers pass false).
+    public Vector3 GetPosition(string name, bool islocal = false) { return GetGameObject(name).transform.position; }
 
-    // Local position by default (no coordinates: back to the parent's origin), or the world one.
+    // Local position (no coordinates: back to the parent's origin; islocal: the callers pass true).
     public void SetPosition(string name, float x = 0, float y = 0, float z = 0, bool islocal = true)
     {
-        Transform t = GetGameObject(name).transform;
-        if (islocal) t.localPosition = new Vector3(x, y, z); else t.position = new Vector3(x, y, z);
+        GetGameObject(name).transform.localPosition = new Vector3(x, y, z);
     }
 
     public void SetScale(string name, float x, float y) { GetGameObject(name).transform.localScale = new Vector3(x, y, 1); }

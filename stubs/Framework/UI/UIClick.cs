@@ -7,7 +7,6 @@ public delegate void InputEventHandle<T>(T e);
 
 public class InputUIOnClickEvent
 {
-    public string m_name;
     public string m_pram;
 }
 
@@ -18,6 +17,6 @@ public class UIClickListener : MonoBehaviour, IPointerClickHandler
 
     public void OnPointerClick(PointerEventData eventData)
     {
-        m_handler(new InputUIOnClickEvent { m_name = name, m_pram = m_pram });
+        m_handler(new InputUIOnClickEvent { m_pram = m_pram });
     }
 }

@@ -90,13 +90,13 @@ public static class UIManager
         if (w != null) CloseUIWindow(w);
     }
 
-    // OnClose, then ExitAnim (or not); when it ends the window hides (unless opened again) and callBack runs.
+    // OnClose, then ExitAnim (isPlayAnim: the callers pass true); when it ends the window hides (unless opened
+    // again) and callBack runs.
     public static void CloseUIWindow(UIWindowBase ui, bool isPlayAnim = true, UICallBack callBack = null, params object[] objs)
     {
         if (!s_open.Remove(ui)) return;
         ui.OnClose();
-        if (isPlayAnim) ui.StartCoroutine(ui.ExitAnim(Exited, callBack, objs));
-        else Exited(ui, callBack, objs);
+        ui.StartCoroutine(ui.ExitAnim(Exited, callBack, objs));
     }
 
     static void Exited(UIWindowBase ui, UICallBack callBack, params object[] objs)

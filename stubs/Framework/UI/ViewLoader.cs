@@ -14,7 +14,7 @@
 // - Any other key=value sets the field or property `key` on the first component of that object that has
 //   one: for a GameObject or component field the value is a path in this view ("." = the root; the component
 //   of the field's type on that object); arrays and lists take comma-separated values; otherwise a
-//   number, a string (no spaces) or true/false; enums by name.
+//   number, a string (no spaces) or true/false.
 // - An empty file gives a root object only (a placeholder for missing art).
 // - The root comes back inactive: whoever builds it (UIManager, GameObjectManager) activates it.
 using System;
@@ -143,7 +143,6 @@ public static class ViewLoader
                 if (type.IsArray) list[i] = items[i]; else list.Add(items[i]);
             return list;
         }
-        if (type.IsEnum) return Enum.Parse(type, val);
         return Convert.ChangeType(val, type, CultureInfo.InvariantCulture);
     }
 }

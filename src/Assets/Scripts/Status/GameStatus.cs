@@ -54,6 +54,7 @@ public class GameStatus : IApplicationStatus
         m_pauseTime = false;
         Timer.DestroyTimer("game_limit_time");
         Timer.DestroyTimer("auto_unlock_check");
+        Timer.DestroyTimer("game_win_wait");
         UIManager.CloseUIWindow<PauseWindow>();
         UIManager.CloseUIWindow<LostWindow>();
         UIManager.CloseUIWindow<ChooseChangeToWindow>();
@@ -75,12 +76,9 @@ public class GameStatus : IApplicationStatus
             return;
         }
         view_curr_lv = BoxManager.GetInstance().lvinfo.IsEndlessLevel() ? -1 : curr_lv;
-        Timer.DelayCallBack(c_winWait, (o) =>
+        Timer.AddTimer(c_winWait, false, 1, "game_win_wait", (o) =>
         {
-            if (ApplicationStatusManager.s_currentAppStatus == this)
-            {
-                ApplicationStatusManager.EnterStatus<MainMenuStatus>();
-            }
+            ApplicationStatusManager.EnterStatus<MainMenuStatus>();
         });
     }
 

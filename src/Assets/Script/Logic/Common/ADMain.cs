@@ -13,7 +13,6 @@ public class ADMain
 
     public static void Init()
     {
-        SDKManager.s_OnADPlayed -= OnADPlayed;
         SDKManager.s_OnADPlayed += OnADPlayed;
     }
 

@@ -28,8 +28,7 @@ public class UGUITool
     private static Sprite GetSprite(string name)
     {
         Texture2D tex = ResourceManager.Load(name) as Texture2D;
-        Sprite sp = tex == null ? Sprite.Create(null, new Rect(), Vector2.one * 0.5f)
-            : Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f);
+        Sprite sp = Sprite.Create(tex, tex == null ? new Rect() : new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f);
         sp.name = name;
         return sp;
     }
