@@ -152,6 +152,7 @@ public class JobsDTests
         {
             GameRun.Click("btn_ad");
             Assert.Equal(10, P.GetDiamond());
+            Assert.Equal("icon_diamond", GameRun.Window<PopGoodsNobgWindow>().GetImage("img_icon").sprite.name);
             Assert.Equal("4", GameRun.Text<LevelWindow>("adNum"));
             GameRun.Wait(1);
             Assert.True(GameRun.Active<LevelWindow>("CD"));

@@ -174,6 +174,9 @@ public class JobsETests
                 pm.EnterUnlimitStage();
             }
             Assert.False(pm.CanEnterUnlimitStage());
+            GameRun.Restart();                          // the day's count is kept
+            pm = PlayerModel.GetInstence();
+            Assert.False(pm.CanEnterUnlimitStage());
             pm.SetItem(109, 99999);
             Assert.True(pm.CanEnterUnlimitStage());
             pm.SetItem(109, -99999);

@@ -58,14 +58,21 @@ namespace UnityEngine
             Quitting?.Invoke();
         }
 
-        // A tap on go: its Button's onClick and every IPointerClickHandler on it.
+        // A tap on go: its Button's onClick and every IPointerClickHandler on it. As Unity's event system does,
+        // an exception thrown by a handler is written to the log and the frame goes on.
         public static void Click(GameObject go)
         {
             if (!go || !go.activeInHierarchy) return;
             Button button = go.GetComponent<Button>();
-            if (button != null && button.enabled) button.onClick.Invoke();
+            if (button != null && button.enabled) Logged(button.onClick.Invoke);
             foreach (IPointerClickHandler h in go.GetComponents<IPointerClickHandler>())
-                if (!(h is Behaviour be && (!be.enabled || be.m_destroyed))) h.OnPointerClick(new PointerEventData());
+                if (!(h is Behaviour be && (!be.enabled || be.m_destroyed))) Logged(() => h.OnPointerClick(new PointerEventData()));
+        }
+
+        static void Logged(Action handler)
+        {
+            try { handler(); }
+            catch (Exception e) { Debug.LogError(e); }
         }
 
         // Destroys everything and starts time again (tests, between runs).

@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine's assets and renderers (UnityEngine.Texture2D, Sprite, TextAsset, AudioClip,
 // AudioSource, Animator, SpriteRenderer, Canvas): plain state holders; nothing is drawn or heard.
+using System.Globalization;
+
 namespace UnityEngine
 {
     public class TextAsset : Object
@@ -27,11 +29,18 @@ namespace UnityEngine
     public class AudioClip : Object { }
 
     // The clip it holds is the one playing.
+    // Nothing is heard: Play writes what plays to the log.
     public class AudioSource : Behaviour
     {
+        float m_volume = 1f;
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
+        public float volume { get { return m_volume; } set { m_volume = System.Math.Clamp(value, 0f, 1f); } }
         public bool loop { get; set; }
+
+        public void Play()
+        {
+            Debug.Log("[sound] " + clip.name + " volume " + volume.ToString(CultureInfo.InvariantCulture) + (loop ? " loop" : ""));
+        }
     }
 
     public class AnimationClip : Object { }

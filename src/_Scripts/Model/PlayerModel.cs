@@ -436,6 +436,8 @@ public class PlayerModel
 
         hero.ADHealthPowerDay = RecordManager.GetStringRecord("PlayerInfo", "ADHealthPowerDay", "0");
         hero.ADHealthPowerDayRem = RecordManager.GetIntRecord("PlayerInfo", "ADHealthPowerDayRem");
+        hero.UnlimitCountDay = RecordManager.GetStringRecord("PlayerInfo", "UnlimitCountDay", "0");
+        hero.UnlimitCountDayRem = RecordManager.GetIntRecord("PlayerInfo", "UnlimitCountDayRem");
 
         hero.active_dragon = RecordManager.GetIntRecord("PlayerInfo", "active_dragon");
 
@@ -739,6 +741,7 @@ public class PlayerModel
         else if (hero.unlimitStageType == 2)
         {
             hero.UnlimitCountDayRem = hero.UnlimitCountDayRem - 1;
+            RecordManager.SaveRecord("PlayerInfo", "UnlimitCountDayRem", hero.UnlimitCountDayRem);
         }
     }
 
@@ -1358,7 +1361,7 @@ public class PlayerModel
 
             ADAddDiamond(10);
 
-            AlterManager.GetInstence().PopGoodsNobg("5", 10, 2);
+            AlterManager.GetInstence().PopGoodsNobg("100", 10, 2);
         }
     }
 

@@ -1,6 +1,6 @@
 // Replacement for the app framework's AudioManager: music and sounds by name on AudioSources of a framework-owned
 // GameObject "AudioManager". A clip is a blank placeholder clip of that name (the game ships no sounds).
-// Nothing is heard: the sources hold what plays and how loud.
+// Nothing is heard: the sources hold what plays and how loud, and their Play writes it to the log.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -63,5 +63,6 @@ public static class AudioManager
         source.clip = GetAudioClip(name);
         source.loop = isLoop;
         source.volume = volume;
+        source.Play();
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Android billing and platform SDK (AndroidPay, PayEvent): a purchase answers unpaid unless a test
-// sets m_testPaid; SDKExit quits the app (Engine.Quit).
+// sets m_testPaid, and writes each answer to the log; SDKExit quits the app (Engine.Quit).
 using System;
 using UnityEngine;
 
@@ -23,6 +23,7 @@ public class AndroidPay
 
     public void Pay(string shopId, Action<PayEvent> callBack)
     {
+        Debug.Log("[billing] " + shopId + (m_testPaid ? " paid" : " unpaid"));
         callBack(new PayEvent { isOK = m_testPaid, buyid = shopId, stortype = "stand-in" });
     }
 
