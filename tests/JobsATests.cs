@@ -13,10 +13,10 @@ public class JobsATests
     static string Bar(string name) { return GameRun.Text<ShopBarWindow>(name); }
 
     // An object of the map's first page (its stars start inactive).
-    static GameObject Map(string name)
+    static GameObject Map(string name, int page = 0)
     {
-        Transform page = GameRun.Window<LevelWindow>().GetComponentsInChildren<Transform>().First(t => t.name == "Level_Item_0");
-        return page.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
+        Transform item = GameRun.Window<LevelWindow>().GetComponentsInChildren<Transform>().First(t => t.name == "Level_Item_" + page);
+        return item.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
     }
 
     static AudioSource Playing(string clipPrefix)
@@ -70,6 +70,16 @@ public class JobsATests
             GameRun.Click("Level_Item_btn_2", "3");
             GameRun.Wait(0.5f);
             Assert.Equal("关卡 3", GameRun.Text<LevelInformationWindow>("txt_lv"));
+        }
+        using (new GameRun(1, start: false))
+        {
+            GameRun.StartOnMap("PlayerInfo", "ClearStage", 19);
+            Assert.Equal("9", Map("txt_num_0_1_0", 1).GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("20", Map("txt_num_0_1_3", 2).GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal("", Map("txt_num_0_1_4", 2).GetComponent<UnityEngine.UI.Text>().text);
+            GameRun.Click("Level_Item_btn_7", "16");
+            GameRun.Wait(0.5f);
+            Assert.Equal("关卡 16", GameRun.Text<LevelInformationWindow>("txt_lv"));
         }
     }
 

@@ -214,7 +214,7 @@ public class JobsCTests
     {
         using (new GameRun(1, false))
         {
-            Play(8, "PlayerInfo", "ClearStage", 7, "player_item", "301", 1, "player_item", "303", 1, "player_item", "304", 1, "player_item", "305", 1, "player_item", "306", 1);
+            Play(20, "PlayerInfo", "ClearStage", 19, "player_item", "301", 1, "player_item", "303", 1, "player_item", "304", 1, "player_item", "305", 1, "player_item", "306", 1);
             int[] before = Ids();
             UseItem("0|301", "2|2");
             Assert.Equal(50000, GameRun.Cell(2, 2));
