@@ -12,7 +12,7 @@ public class JobsATests
 
     static string Bar(string name) { return GameRun.Text<ShopBarWindow>(name); }
 
-    // An object of the map's first page (its stars start inactive).
+    // An object of the map's page Level_Item_{page} (its stars start inactive).
     static GameObject Map(string name, int page = 0)
     {
         Transform item = GameRun.Window<LevelWindow>().GetComponentsInChildren<Transform>().First(t => t.name == "Level_Item_" + page);
