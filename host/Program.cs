@@ -30,10 +30,10 @@ public static class Program
             Console.WriteLine("> " + line.Trim());
             switch (w[0])
             {
-                case "click": Click(w[1], w.Length > 2 ? w[2] : null); break;
-                case "wait": Run(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
+                case "click" when w.Length > 1: Click(w[1], w.Length > 2 ? w[2] : null); break;
+                case "wait" when w.Length > 1 && float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds): Run(seconds); break;
                 case "show": Show(w.Length > 1 ? w[1] : null); break;
-                case "seed": UnityEngine.Random.InitState(int.Parse(w[1])); break;
+                case "seed" when w.Length > 1 && int.TryParse(w[1], out int seed): UnityEngine.Random.InitState(seed); break;
                 case "quit": Engine.Quit(); break;
                 default: Console.WriteLine("commands: click NAME [PARAM] | wait SECONDS | show [WINDOW] | seed N | quit"); break;
             }

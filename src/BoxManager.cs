@@ -895,7 +895,7 @@ public class BoxManager
         {
             PlayAudio.PlayFX("great", 0);
         }
-        else if(num>9)//BIG_RUSH
+        else if(num>=9)//BIG_RUSH
         {
              PlayAudio.PlayFX("amazing", 0);
         }
@@ -1291,7 +1291,7 @@ public class BoxManager
             GameObjectManager.DestroyGameObjectByPool(fxgo, 2f);
             Timer.DelayCallBack(1.5f, delegate (object[] arg)
             {
-                fun();
+                if (fun != null) fun();
                 return;
             });
         });

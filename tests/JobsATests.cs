@@ -219,6 +219,9 @@ public class JobsATests
             v = music.volume;
             GameRun.Wait(1);
             Assert.True(music.volume > v);
+            PlayAudio.PlayOnBg("mainMusic1", true);     // stopping the music fades it out
+            GameRun.Wait(2);
+            Assert.Equal(0f, music.volume);
         }
     }
 
@@ -243,6 +246,12 @@ public class JobsATests
             int n = PlayerModel.GetInstence().GetFx4config().Count;
             Assert.Equal(1f / n, seen.First(p => p > 0), 4);
             Assert.True(seen.Count(p => p > 0) >= n - 1);
+
+            bool done = false;                          // a loading shown as already complete closes and calls back
+            LoadManager.GetInstance().ShowLoading(null, () => done = true, 0, 1);
+            GameRun.Wait(3.5f);
+            Assert.True(done);
+            Assert.Null(UIManager.GetUI<LoadingWindow>());
         }
     }
 

@@ -119,6 +119,10 @@ public class JobsBTests
             GameRun.Wait(2);
             Assert.Equal("", Empty());
             Assert.Equal("7", GameRun.Text<GameUIWindow>("txt_step_num"));
+
+            Game.BoxData[] magic = { G.all_box_data[0, 0], G.all_box_data[1, 0] };
+            BoxManager.GetInstance().TowOrMoreMagicBox(magic.ToList(), magic[0]);   // its callback is optional
+            GameRun.Wait(2);
         }
     }
 
@@ -187,8 +191,9 @@ public class JobsBTests
         using (Level(4))
         {
             Tap(1, 1);                                  // row + column bomb side by side: row and column at once
-            GameRun.Wait(0.2f);
-            Assert.Equal(Cells(All().Where(c => c[0] == 1 || c[1] == 1)), Empty());
+            GameRun.Wait(0.2f);                         // but the square bomb they hit stays until it goes off
+            Assert.Equal(Cells(All().Where(c => (c[0] == 1 || c[1] == 1) && !(c[0] == 5 && c[1] == 1))), Empty());
+            Assert.Equal(20002, GameRun.Cell(5, 1));
             GameRun.Wait(0.15f);                        // then the square bomb it hit in the row
             Assert.Equal(Cells(All().Where(c => c[0] == 1 || c[1] == 1 || c[0] >= 4 && c[1] <= 2)), Empty());
             GameRun.Wait(3);

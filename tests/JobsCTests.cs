@@ -67,8 +67,11 @@ public class JobsCTests
             Play(1, "player_item", "302", 1);
             GameRun.Click("img_icon", "1|302");
             Assert.Equal(302, GameStatus.use_item);
-            GameRun.Click("star_btn_click", "0|2");
-            Assert.All(Enumerable.Range(0, 6), x => Assert.True(G.all_box_data[x, 2].is_null));
+            int left = G.need_break_cubes[10000], reds = Enumerable.Range(0, 6).Count(x => GameRun.Cell(x, 1) == 10000);
+            Assert.Equal(10000, GameRun.Cell(0, 1));
+            GameRun.Click("star_btn_click", "0|1");     // on a target egg: each red egg of the row counts once
+            Assert.All(Enumerable.Range(0, 6), x => Assert.True(G.all_box_data[x, 1].is_null));
+            Assert.Equal(left - reds, G.need_break_cubes[10000]);
             Assert.Equal(0, PlayerModel.GetInstence().GetItem(302));
             GameRun.Wait(2);
             UIBase btn = GameUIWindow.Get_Bottom(1);
@@ -158,7 +161,7 @@ public class JobsCTests
     {
         using (new GameRun(1, false))
         {
-            Play(5, "PlayerInfo", "ClearStage", 4);
+            Play(5, "PlayerInfo", "ClearStage", 4, "player_item", "301", 1);
             GameRun.Click("btn_pause");
             int time = G.Players_max_time;
             GameRun.Wait(3);
@@ -180,6 +183,13 @@ public class JobsCTests
             GameRun.Wait(3);
             Assert.True(G.Players_max_time > time);
             Assert.Equal(3, PlayerModel.GetInstence().GetHealthPower());
+            GameRun.Click("img_icon", "0|301");         // the game screen opened again answers an item used once
+            System.IO.TextWriter err = Console.Error;
+            System.IO.StringWriter log = new System.IO.StringWriter();
+            Console.SetError(log);
+            try { GameRun.Click("star_btn_click", "2|2"); }
+            finally { Console.SetError(err); }
+            Assert.Single(log.ToString().Split('\n'), l => l.StartsWith("[sound] button "));
             GameRun.Click("btn_pause");
             GameRun.Click("btn_exit");
             GameRun.Wait(1);
@@ -285,6 +295,17 @@ public class JobsCTests
             GameRun.Click("star_btn_click", crate);
             GameRun.Wait(2);
             Assert.Equal(power - 10, G.dragon_power);
+            Assert.Equal(crates - 1, G.need_break_cubes[30001]);
+        }
+        using (new GameRun(1, false))                   // level 2 skill: the crate clicked counts, then its square goes off
+        {
+            Play(2, "PlayerInfo", "ClearStage", 1, "PlayerInfo", "active_dragon", 10000, "player_dragon", "10000", 2);
+            PopUntil(() => G.dragon_power >= 20, () => Group((id, g) => g.All(c => c[1] > 1)));
+            int crates = G.need_break_cubes[30001];
+            Assert.Equal(new[] { 30000, 30001, 30000 }, new[] { GameRun.Cell(1, 0), GameRun.Cell(2, 0), GameRun.Cell(3, 0) });
+            GameRun.Click("btn_useSkill");
+            GameRun.Click("star_btn_click", "2|0");
+            GameRun.Wait(4);
             Assert.Equal(crates - 1, G.need_break_cubes[30001]);
         }
     }

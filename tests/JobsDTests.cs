@@ -90,6 +90,14 @@ public class JobsDTests
             Assert.Equal("icon_tool_301", Icon<PopGoodsNobgWindow>("img_icon"));
             GameRun.Wait(1.5f);
             Assert.Null(UIManager.GetUI<PopGoodsNobgWindow>());
+            AlterManager.GetInstence().PopGoodsNobg("301", 3, 2);
+            GameRun.Click("btn_img_bg");                // closed by a tap before its time: its timer goes with it
+            GameRun.Wait(0.5f);
+            AlterManager.GetInstence().PopGoodsNobg("301", 1, 5);
+            GameRun.Wait(2);
+            Assert.Equal("1", GameRun.Text<PopGoodsNobgWindow>("txt_num"));
+            GameRun.Wait(3.5f);
+            Assert.Null(UIManager.GetUI<PopGoodsNobgWindow>());
             AlterManager.GetInstence().PopGoods("202", 1, 2);
             GameRun.Wait(0.1f);
             Assert.False(GameRun.Active<PopGoodsWindow>("img_icon"));

@@ -238,6 +238,16 @@ public class JobsETests
             Assert.Equal(7002, Game.GetInstence().now_lv);
             Assert.Equal(1, PlayerModel.GetInstence().GetNangua());
         }
+        using (new GameRun(1, start: false))            // level 10 reached: its page, the first, opens
+        {
+            object[] records = new object[27];
+            for (int i = 0; i < 9; i++) { records[i * 3] = "stage_star"; records[i * 3 + 1] = (7001 + i).ToString(); records[i * 3 + 2] = 1; }
+            GameRun.StartOnMap(records);
+            GameRun.Click("btn_Hallowmas");
+            GameRun.Wait(1);
+            Assert.True(Active<HallowmasWindow>("HallowmasLevelItem_10", "img_status_now"));
+            Assert.True(GameRun.Active<HallowmasWindow>("btn_next"));
+        }
     }
 
     [Fact]

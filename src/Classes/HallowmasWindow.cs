@@ -137,7 +137,7 @@ public class HallowmasWindow:UIWindowBase {
         SetText("txt_pumpkin", PlayerModel.GetInstence().GetNangua().ToString());
         SetText("txt_candy", PlayerModel.GetInstence().GetCandy().ToString());
         maxLevel = PlayerModel.GetInstence().GetPumpkinStageLv() - 7000;
-        N_page = maxLevel/10;//计算页数
+        N_page = (maxLevel-1)/10;//计算页数
     }
     /// <summary>
     /// 更新表格数据
@@ -313,8 +313,8 @@ public class HallowmasWindow:UIWindowBase {
             rewardGenerate rewardData = DataGenerateManager<rewardGenerate>.GetData(level.ToString());
             PlayerModel.GetInstence().SetItem(rewardData.m_item1,rewardData.m_num1);
             AlterManager.GetInstence().PopGoodsNobg(rewardData.m_item1.ToString(), rewardData.m_num1);
+            PlayerModel.GetInstence().SetItem(rewardData.m_item2, rewardData.m_num2);
             Timer.DelayCallBack(3.0f,(object[] o)=> {
-                PlayerModel.GetInstence().SetItem(rewardData.m_item2, rewardData.m_num2);
                 AlterManager.GetInstence().PopGoodsNobg(rewardData.m_item2.ToString(), rewardData.m_num2);
             });
             UpdateLevelInfo();
@@ -333,7 +333,9 @@ public class HallowmasWindow:UIWindowBase {
     /// 玩家信息变更回调
     /// </summary>
     private void PlayerInfo_Change(params object[] args) {
+        int page = N_page;
         UpdatePlayerInfo();
+        N_page = page;
     }
 
     private void Update() {

@@ -50,7 +50,7 @@ namespace UnityEngine
         public AnimationClip clip { get; internal set; }
     }
 
-    // Play/CrossFade record the state; GetCurrentAnimatorClipInfo answers it.
+    // Play/CrossFade record the state; GetCurrentAnimatorClipInfo answers it (none before the first).
     public class Animator : Behaviour
     {
         string m_state;
@@ -59,7 +59,7 @@ namespace UnityEngine
         public void CrossFade(string stateName, float normalizedTransitionDuration) { m_state = stateName; }
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
         {
-            return new[] { new AnimatorClipInfo { clip = new AnimationClip { name = m_state } } };
+            return m_state == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = new AnimationClip { name = m_state } } };
         }
     }
 

@@ -555,7 +555,7 @@ public class Game
                     fb.X = rets[i].X;
                     fb.Y = rets[i].Y;
                     int id = 20000;
-                    int color = RandomService.GetRand(0, 3);
+                    int color = RandomService.GetRand(0, 4);
                     if (color == 3)
                     {
                         id = NormalRand();
@@ -643,7 +643,7 @@ public class Game
                     fb.X = rets[i].X;
                     fb.Y = rets[i].Y;
                     int id = 20000;
-                    int color = RandomService.GetRand(0, 3);
+                    int color = RandomService.GetRand(0, 4);
                     if (color == 3)
                     {
                         id = NormalRand();
@@ -1529,7 +1529,7 @@ public class Game
     {
         rem_box_type = 2;
         SetREMData(fb);
-        Game_TARGET_BREAK(all_box_data[fb.X, fb.Y]);
+        if (rem_box != null) Game_TARGET_BREAK(all_box_data[fb.X, fb.Y]);
         UseItem_DecItem();
         fb.SetData(20000);
         BombComp(fb);
@@ -1542,7 +1542,7 @@ public class Game
     {
         rem_box_type = 3;
         SetREMData(fb);
-        Game_TARGET_BREAK(all_box_data[fb.X, fb.Y]);
+        if (rem_box != null) Game_TARGET_BREAK(all_box_data[fb.X, fb.Y]);
         UseItem_DecItem();
         fb.SetData(20001);
         BombComp(fb);
@@ -2558,7 +2558,7 @@ public class Game
                                     score_rem.Add(tem[xc]);
                                 }
                             }
-                            if (tem[xc].Data.GetInt("type") == 3)
+                            else if (tem[xc].Data.GetInt("type") == 3)
                             {
                                 BoxData _fb = new BoxData();
                                 _fb.X = tem[xc].X;
@@ -4425,6 +4425,7 @@ public class Game
                 () =>
                 {
                     rem_box_type = 2;
+                    fb.SetData(fb_old.Data.GetInt("ID"));
                     SetREMDataND(fb);
                     Game_TARGET_BREAK(all_box_data[fb.X, fb.Y]);
                     fb.SetData(20002);
@@ -4445,6 +4446,7 @@ public class Game
                 () =>
                 {
                     rem_box_type = 2;
+                    fb.SetData(fb_old.Data.GetInt("ID"));
                     SetREMDataND(fb);
                     Game_TARGET_BREAK(all_box_data[fb.X, fb.Y]);
                     fb.SetData(20003);
@@ -4598,6 +4600,7 @@ public class Game
                 {
                     add_egg_time(chose_skill * 2);
                 }
+                set_can_click(true);
             }, 0);
     }
 
@@ -4658,6 +4661,7 @@ public class Game
                 () =>
                 {
                     rem_box_type = 2;
+                    fb.SetData(fb_old.Data.GetInt("ID"));
                     SetREMDataND(fb);
                     Game_TARGET_BREAK(all_box_data[fb.X, fb.Y]);
                     fb.SetData(20002);
@@ -4678,6 +4682,7 @@ public class Game
                 () =>
                 {
                     rem_box_type = 2;
+                    fb.SetData(fb_old.Data.GetInt("ID"));
                     SetREMDataND(fb);
                     Game_TARGET_BREAK(all_box_data[fb.X, fb.Y]);
                     fb.SetData(20005);
@@ -4721,6 +4726,7 @@ public class Game
                 () =>
                 {
                     rem_box_type = 2;
+                    fb.SetData(fb_old.Data.GetInt("ID"));
                     SetREMDataND(fb);
                     Game_TARGET_BREAK(all_box_data[fb.X, fb.Y]);
                     fb.SetData(20002);
@@ -4741,6 +4747,7 @@ public class Game
                 () =>
                 {
                     rem_box_type = 2;
+                    fb.SetData(fb_old.Data.GetInt("ID"));
                     SetREMDataND(fb);
                     Game_TARGET_BREAK(all_box_data[fb.X, fb.Y]);
                     fb.SetData(20003);

@@ -10,6 +10,7 @@ public class PopGoodsNobgWindow : UIWindowBase
     {
         this._lock = false;
         this._isclose = false;
+        Timer.DestroyTimer(this._timer);
     }
 
     public override void OnOpen()
@@ -88,7 +89,7 @@ public class PopGoodsNobgWindow : UIWindowBase
         }
         base.SetActive("img_limited_icon", num3 == 99999);
         UGUITool.set_icon(base.GetImage("img_icon"), lineFromKey.GetString("icon"), false);
-        Timer.DelayCallBack((float)time, delegate (object[] a)
+        this._timer = Timer.DelayCallBack((float)time, delegate (object[] a)
         {
             this._lock = false;
             this.Btn_close(null);
@@ -100,4 +101,6 @@ public class PopGoodsNobgWindow : UIWindowBase
     private bool _isclose;
 
     private bool _isdragon;
+
+    private TimerEvent _timer;
 }

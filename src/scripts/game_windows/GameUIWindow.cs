@@ -80,6 +80,7 @@ public class GameUIWindow : UIWindowBase
 		GlobalEvent.RemoveEvent (GameStatus.GameEvents.event_4_need_refreshTarget, Need_break_cubes);
 		GlobalEvent.RemoveEvent(GameStatus.GameEvents.event_4_step, Step);
         GlobalEvent.RemoveEvent(GameStatus.GameEvents.event_4_DragonPower, DragonPower_Change);
+		GlobalEvent.RemoveEvent (GameStatus.GameEvents.event_4_use_item, Use_Item_Ok);
 	}
 
 	public override IEnumerator EnterAnim (UIAnimCallBack l_animComplete, UICallBack l_callBack, params object[] objs)
@@ -292,7 +293,7 @@ public class GameUIWindow : UIWindowBase
         {
             AnimSystem.StopAnim(flashTween);
             flashTween = null;
-            return;
+            if (!ison) return;
         }
 
         if (flashTween == null )
@@ -438,7 +439,7 @@ public class GameUIWindow : UIWindowBase
 		int maxtime = Game.GetInstence().Players_max_time;
 		SetText ("txt_step_num", maxtime.ToString ());
 		if (maxtime == 5 && GameStatus.isGameing)
-			Drop_Time_Clock (5);
+			Drop_Time_Clock (5, false);
 	}
 
 	void Level_Drop_Time()

@@ -44,6 +44,11 @@ public static class Timer
         foreach (TimerEvent t in s_timers.FindAll(t => t.m_timerName == name)) End(t);
     }
 
+    public static void DestroyTimer(TimerEvent timer)
+    {
+        if (timer != null) End(timer);
+    }
+
     static TimerEvent Add(float space, int count, string name, TimerCallBack callBack, object[] objs)
     {
         TimerEvent t = new TimerEvent { m_timerName = name, m_space = space, m_count = count, m_nextTime = Time.time + space, m_callBack = callBack, m_objs = objs };

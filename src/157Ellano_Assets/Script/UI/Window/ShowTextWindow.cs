@@ -133,7 +133,7 @@ public class ShowTextWindow : UIWindowBase
         if (showIcon > 9999 && showIcon < 10007)
         {
             Texture2D MyTexture1 = ResourceManager.Load(LDG.m_icon + "_0") as Texture2D;
-            Sprite icon1 = Sprite.Create(MyTexture1, new Rect(0, 0, MyTexture.width, MyTexture.height), Vector2.one * 0.5f);
+            Sprite icon1 = Sprite.Create(MyTexture1, new Rect(0, 0, MyTexture1.width, MyTexture1.height), Vector2.one * 0.5f);
             GameObject animobj1 = GameObjectManager.CreateGameObjectByPool(c_constShowTextureName, go_showTexturePos, true);
             animobj1.transform.localScale = Vector3.one;
             SpriteRenderer raSprite1 = animobj1.GetComponentInChildren<SpriteRenderer>();

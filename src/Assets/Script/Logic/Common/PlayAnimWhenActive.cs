@@ -14,7 +14,8 @@ public class PlayAnimWhenActive : MonoBehaviour {
         }
         for (int i = 0; i < this.anims.Length; i++)
         {
-            this.anims[i].Play(this.anims[i].GetCurrentAnimatorClipInfo(0)[0].clip.name, 0, 0);
+            AnimatorClipInfo[] clips = this.anims[i].GetCurrentAnimatorClipInfo(0);
+            if (clips.Length > 0) this.anims[i].Play(clips[0].clip.name, 0, 0);
         }
     }
 }

@@ -89,6 +89,7 @@ public class LevelWindow : UIWindowBase
 
 
         AddOnClickListener("firstlevelguid_btn_0", Btn_first_guid);
+        AddOnClickListener("btn_img_bg", Btn_img_bg);
 
         rectTran_bgImg = GetGameObject("btn_img_bg").GetComponent<RectTransform>();
         int levelNum = LevelInfo.GetAllNormalMapNum();

@@ -129,6 +129,7 @@ public class LoadingWindow : UIWindowBase
                 Timer.DelayCallBack(2.5f, (o) =>
                 {
                     loadState.isDone = true;
+                    Progressing(loadState);
                 });
             }
             Progressing(loadState);

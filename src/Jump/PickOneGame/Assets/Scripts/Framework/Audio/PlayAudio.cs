@@ -144,7 +144,7 @@ public class PlayAudio : MonoBehaviour
                 }
                 else
                 {
-                    s_bgAudioSource = null;
+                    StopBg();
                 }
             }
         }
