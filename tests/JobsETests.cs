@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -240,9 +241,7 @@ public class JobsETests
         }
         using (new GameRun(1, start: false))            // level 10 reached: its page, the first, opens
         {
-            object[] records = new object[27];
-            for (int i = 0; i < 9; i++) { records[i * 3] = "stage_star"; records[i * 3 + 1] = (7001 + i).ToString(); records[i * 3 + 2] = 1; }
-            GameRun.StartOnMap(records);
+            GameRun.StartOnMap(Enumerable.Range(7001, 9).SelectMany(lv => new object[] { "stage_star", lv.ToString(), 1 }).ToArray());
             GameRun.Click("btn_Hallowmas");
             GameRun.Wait(1);
             Assert.True(Active<HallowmasWindow>("HallowmasLevelItem_10", "img_status_now"));
