@@ -4,8 +4,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 7-11 and 24 (items, dragon skill, win, lose, pause, guide) and the rules they rest on.</summary>
-public class JobsCTests
+/// <summary>Items, the dragon skill, winning, losing, pause and the guide, and the rules they rest on.</summary>
+public class InGameTests
 {
     static Game G { get { return Game.GetInstence(); } }
 

@@ -4,8 +4,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One short test a job of JOBS.md, through the game as the host joins it.</summary>
-public class JobTests
+/// <summary>The start, through the game as the host joins it, and the host's own commands.</summary>
+public class StartTests
 {
     [Fact]
     public void Job01_Start_ShowsNoticeThenLoginWithVersion()

@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 14, 16, 17, 18, 20, 25 (shop, gift packages, item pop-ups, sign-in, dragon egg, reward ads) and their rules.</summary>
-public class JobsDTests
+/// <summary>The shop, gift packages, item pop-ups, sign-in, the dragon egg and reward ads, and their rules.</summary>
+public class ShopAndRewardTests
 {
     static PlayerModel P { get { return PlayerModel.GetInstence(); } }
 

@@ -4,8 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 19, 21, 22, 23 (dragon den, endless mode, Halloween, achievements) and the rules under them.</summary>
-public class JobsETests
+/// <summary>The dragon den, endless mode, Halloween and achievements, and the rules under them.</summary>
+public class DragonsAndModesTests
 {
     /// <summary>Clicks a cell of a group of 2+ eggs of colour team `team` (any team if 0); false if none.</summary>
     static bool PopGroup(int team = 0)

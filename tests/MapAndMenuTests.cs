@@ -4,8 +4,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 2-4, 12, 13, 15, 26, 27 of JOBS.md, then the rules they rest on.</summary>
-public class JobsATests
+/// <summary>Log-in, the level map, level information, settings, the shop bar, alerts, sound and loading, then the rules they rest on.</summary>
+public class MapAndMenuTests
 {
     // PlayerModel's wall-clock time stamp: seconds since 2017-06-01 (UTC, as local time)
     static int Stamp() { return (int)(DateTime.Now - new DateTime(2017, 6, 1, 0, 0, 0, DateTimeKind.Utc).ToLocalTime()).TotalSeconds; }

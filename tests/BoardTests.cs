@@ -4,8 +4,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 5 (play a level) and 6 (special boxes), then the board rules they rest on.</summary>
-public class JobsBTests
+/// <summary>Playing a level and its special boxes, then the board rules they rest on.</summary>
+public class BoardTests
 {
     static Game G { get { return Game.GetInstence(); } }
 
