@@ -24,7 +24,7 @@ public class AndroidPay
     public void Pay(string shopId, Action<PayEvent> callBack)
     {
         Debug.Log("[billing] " + shopId + (m_testPaid ? " paid" : " unpaid"));
-        callBack(new PayEvent { isOK = m_testPaid, buyid = shopId, stortype = "stand-in" });
+        callBack(new PayEvent { isOK = m_testPaid, buyid = shopId, stortype = "pay_id" });
     }
 
     public void SDKExit()
