@@ -47,36 +47,36 @@ public class LostWindow : UIWindowBase
 
     private void Need_break_cubes(params object[] args)
     {
-        Dictionary<int, int> memCase = Game.GetInstence().need_break_cubes;
+        Dictionary<int, int> needBreakCubes = Game.GetInstence().need_break_cubes;
         for (int i = 0; i < 3; i++)
         {
             base.SetActive("tg_item_" + i, false);
         }
-        int num = 0;
+        int index = 0;
         if (BoxManager.GetInstance().lvinfo.IsEndlessLevel())
         {
             return;
         }
-        foreach (KeyValuePair<int, int> keyValuePair in memCase)
+        foreach (KeyValuePair<int, int> keyValuePair in needBreakCubes)
         {
-            if (num > 2)
+            if (index > 2)
             {
                 return;
             }
-            base.SetActive("txt_num_" + num, keyValuePair.Value > 0);
+            base.SetActive("txt_num_" + index, keyValuePair.Value > 0);
             if (keyValuePair.Value <= 0)
             {
-                UGUITool.set_icon(base.GetImage("img_red_cross_" + num), "tubiao_01", false);
+                UGUITool.set_icon(base.GetImage("img_red_cross_" + index), "tubiao_01", false);
             }
             else
             {
-                UGUITool.set_icon(base.GetImage("img_red_cross_" + num), "tubiao_02", false);
+                UGUITool.set_icon(base.GetImage("img_red_cross_" + index), "tubiao_02", false);
             }
-            base.SetActive("tg_item_" + num, true);
+            base.SetActive("tg_item_" + index, true);
             SingleData lineFromKey = PlayerModel.GetInstence().GetLegenData().GetLineFromKey(keyValuePair.Key.ToString());
-            base.SetText("txt_num_" + num, keyValuePair.Value.ToString());
-            UGUITool.set_icon(base.GetImage("img_icon_" + num), lineFromKey.GetString("icon"), true);
-            num++;
+            base.SetText("txt_num_" + index, keyValuePair.Value.ToString());
+            UGUITool.set_icon(base.GetImage("img_icon_" + index), lineFromKey.GetString("icon"), true);
+            index++;
         }
     }
 
@@ -126,7 +126,7 @@ public class LostWindow : UIWindowBase
 
     public override IEnumerator EnterAnim(UIAnimCallBack l_animComplete, UICallBack l_callBack, object[] objs)
     {
-        AnimSystem.UguiAlpha(base.gameObject, new float?(0f), 1f, 0.2f, 0f, InterpType.Default, true, false, RepeatType.Once, -1, delegate (object[] obj)
+        AnimSystem.UguiAlpha(base.gameObject, 0f, 1f, 0.2f, 0f, InterpType.Default, true, false, RepeatType.Once, -1, delegate (object[] obj)
         {
             base.StartCoroutine(base.EnterAnim(l_animComplete, l_callBack, objs));
         }, null);
