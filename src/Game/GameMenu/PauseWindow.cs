@@ -27,8 +27,7 @@ public class PauseWindow : UIWindowBase
         base.SetActive("img_btn_sound_not", !this.isonsound);
         base.SetActive("img_btn_sound_yes", this.isonsound);
         base.SetActive("btn_playagin", (BoxManager.GetInstance().lvinfo.IsEndlessLevel() != iswin));
-        RectTransform component = base.GetGameObject("root").GetComponent<RectTransform>();
-        component.anchoredPosition3D = new Vector3(0f, BoxManager.GetScreenWH().y, 0f);
+        base.GetGameObject("root").GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0f, BoxManager.GetScreenWH().y, 0f);
     }
 
     private void Btn_sound(InputUIOnClickEvent e)
@@ -108,7 +107,7 @@ public class PauseWindow : UIWindowBase
         {
             base.StartCoroutine(base.EnterAnim(l_animComplete, l_callBack, objs));
         }, null);
-        AnimSystem.UguiAlpha(base.GetGameObject("BG"), new float?(0f), 1f, 0.2f, 0f, InterpType.Default, true, false, RepeatType.Once, -1, null, null);
+        AnimSystem.UguiAlpha(base.GetGameObject("BG"), 0f, 1f, 0.2f, 0f, InterpType.Default, true, false, RepeatType.Once, -1, null, null);
         yield return new WaitForEndOfFrame();
         yield break;
     }
