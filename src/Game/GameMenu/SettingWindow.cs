@@ -20,65 +20,64 @@ public class SettingWindow : UIWindowBase
         PlayAudio.PlayFX("pop", 0f, 1f);
         base.AddOnClickListener("btn_close", new InputEventHandle<InputUIOnClickEvent>(this.Btn_close), null);
         base.AddOnClickListener("btn_exit", new InputEventHandle<InputUIOnClickEvent>(this.Btn_exit), null);
-        Slider slider = base.GetSlider("music_slider");
-        slider.value = this.musicvol;
-        slider.onValueChanged.RemoveAllListeners();
-        slider.onValueChanged.AddListener(delegate (float v)
+        Slider musicSlider = base.GetSlider("music_slider");
+        musicSlider.value = this.musicvol;
+        musicSlider.onValueChanged.RemoveAllListeners();
+        musicSlider.onValueChanged.AddListener(delegate (float v)
         {
-            this.musicvol = slider.value;
+            this.musicvol = musicSlider.value;
             PlayAudio.SetMusicValue(this.musicvol);
         });
 
-        Slider slider2 = base.GetSlider("sound_slider");
-        slider2.value = this.soundvol;
-        slider2.onValueChanged.RemoveAllListeners();
-        slider2.onValueChanged.AddListener(delegate (float v)
+        Slider soundSlider = base.GetSlider("sound_slider");
+        soundSlider.value = this.soundvol;
+        soundSlider.onValueChanged.RemoveAllListeners();
+        soundSlider.onValueChanged.AddListener(delegate (float v)
         {
-            this.soundvol = slider2.value;
+            this.soundvol = soundSlider.value;
             PlayAudio.SetSoundValue(this.soundvol);
         });
-        Button button = base.GetButton("btn_music_add");
-        button.onClick.RemoveAllListeners();
-        button.onClick.AddListener(delegate ()
+        Button musicAddButton = base.GetButton("btn_music_add");
+        musicAddButton.onClick.RemoveAllListeners();
+        musicAddButton.onClick.AddListener(delegate ()
         {
             if (this.musicvol < 1f)
             {
                 this.musicvol += this.cvalue;
-                slider.value = this.musicvol;
+                musicSlider.value = this.musicvol;
             }
         });
-        Button button2 = base.GetButton("btn_music_sub");
-        button2.onClick.RemoveAllListeners();
-        button2.onClick.AddListener(delegate ()
+        Button musicSubButton = base.GetButton("btn_music_sub");
+        musicSubButton.onClick.RemoveAllListeners();
+        musicSubButton.onClick.AddListener(delegate ()
         {
             if (this.musicvol > 0f)
             {
                 this.musicvol -= this.cvalue;
-                slider.value = this.musicvol;
+                musicSlider.value = this.musicvol;
             }
         });
-        Button button3 = base.GetButton("btn_sound_add");
-        button3.onClick.RemoveAllListeners();
-        button3.onClick.AddListener(delegate ()
+        Button soundAddButton = base.GetButton("btn_sound_add");
+        soundAddButton.onClick.RemoveAllListeners();
+        soundAddButton.onClick.AddListener(delegate ()
         {
             if (this.soundvol < 1f)
             {
                 this.soundvol += this.cvalue;
-                slider2.value = this.soundvol;
+                soundSlider.value = this.soundvol;
             }
         });
-        Button button4 = base.GetButton("btn_sound_sub");
-        button4.onClick.RemoveAllListeners();
-        button4.onClick.AddListener(delegate ()
+        Button soundSubButton = base.GetButton("btn_sound_sub");
+        soundSubButton.onClick.RemoveAllListeners();
+        soundSubButton.onClick.AddListener(delegate ()
         {
             if (this.soundvol > 0f)
             {
                 this.soundvol -= this.cvalue;
-                slider2.value = this.soundvol;
+                soundSlider.value = this.soundvol;
             }
         });
-        RectTransform component = base.GetGameObject("root").GetComponent<RectTransform>();
-        component.anchoredPosition3D = new Vector3(0f, -BoxManager.GetScreenWH().y, 0f);
+        base.GetGameObject("root").GetComponent<RectTransform>().anchoredPosition3D = new Vector3(0f, -BoxManager.GetScreenWH().y, 0f);
     }
 
     private void Btn_exit(InputUIOnClickEvent inputEvent)
@@ -119,12 +118,12 @@ public class SettingWindow : UIWindowBase
 
     private void GetAudioValue()
     {
-        float num = PlayerModel.GetInstence().GetSoundVolume();
-        PlayAudio.SetSoundValue(num);
-        this.soundvol = num;
-        float num2 = PlayerModel.GetInstence().GetMusicVolume();
-        PlayAudio.SetMusicValue(num2);
-        this.musicvol = num2;
+        float soundVolume = PlayerModel.GetInstence().GetSoundVolume();
+        PlayAudio.SetSoundValue(soundVolume);
+        this.soundvol = soundVolume;
+        float musicVolume = PlayerModel.GetInstence().GetMusicVolume();
+        PlayAudio.SetMusicValue(musicVolume);
+        this.musicvol = musicVolume;
     }
 
     private float musicvol = 1f;
