@@ -26,7 +26,7 @@ public class PopGoodsWindow : UIWindowBase
         {
             this._lock = false;
         }, new object[0]);
-        AnimSystem.UguiAlpha(base.GetGameObject("ani_lay"), new float?(0f), 1f, 0.3f, 0f, InterpType.Default, true, false, RepeatType.Once, -1, null, null);
+        AnimSystem.UguiAlpha(base.GetGameObject("ani_lay"), 0f, 1f, 0.3f, 0f, InterpType.Default, true, false, RepeatType.Once, -1, null, null);
         base.GetGameObject("ani_lay").transform.localPosition = Vector3.zero;
         PlayAudio.PlayFX("getDiamond", 0f, 1f);
     }
@@ -59,9 +59,9 @@ public class PopGoodsWindow : UIWindowBase
         {
             this._go.SetActive(true);
             Vector3 position = this._go.transform.position;
-            AnimSystem.Move(this._go, new Vector3?(this._go.transform.position - Vector3.up * 0.2f), position, 0f, 0.6f, true, InterpType.Default, false, RepeatType.Once, -1, null, null, null);
+            AnimSystem.Move(this._go, this._go.transform.position - Vector3.up * 0.2f, position, 0f, 0.6f, true, InterpType.Default, false, RepeatType.Once, -1, null, null, null);
         }
-        TimerEvent timerEvent = Timer.DelayCallBack((float)this._time, delegate (object[] a)
+        Timer.DelayCallBack(this._time, delegate (object[] a)
         {
             this._lock = false;
             if (!this._isclose)
@@ -84,15 +84,14 @@ public class PopGoodsWindow : UIWindowBase
         base.SetActive("img_item_bg", !this.isdragon);
         if (this.isdragon)
         {
-            SingleData lineFromKey2 = PlayerModel.GetInstence().GetDragonData().GetLineFromKey(lineFromKey.GetString("func"));
-            this._go = DragonManager.CreatGiftDragon(lineFromKey2.GetString("mold"));
+            this._go = DragonManager.CreatGiftDragon(PlayerModel.GetInstence().GetDragonData().GetLineFromKey(lineFromKey.GetString("func")).GetString("mold"));
             this._go.SetActive(false);
             DragonManager.PlayGiftDragonAnim();
         }
         UGUITool.set_icon(base.GetImage("img_icon"), lineFromKey.GetString("icon"), false);
         if (time > 0)
         {
-            Timer.DelayCallBack((float)time, delegate (object[] o)
+            Timer.DelayCallBack(time, delegate (object[] o)
             {
                 this._lock = false;
                 if (!this._isclose)
