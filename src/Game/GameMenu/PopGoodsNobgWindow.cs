@@ -16,7 +16,7 @@ public class PopGoodsNobgWindow : UIWindowBase
     public override void OnOpen()
     {
         base.AddOnClickListener("btn_img_bg", new InputEventHandle<InputUIOnClickEvent>(this.Btn_close), null);
-        AnimSystem.UguiAlpha(base.GetGameObject("ani_lay"), new float?(0f), 1f, 0.2f, 0f, InterpType.Default, true, false, RepeatType.Once, -1, null, null);
+        AnimSystem.UguiAlpha(base.GetGameObject("ani_lay"), 0f, 1f, 0.2f, 0f, InterpType.Default, true, false, RepeatType.Once, -1, null, null);
         base.GetGameObject("ani_lay").transform.localPosition = Vector3.zero;
         PlayAudio.PlayFX("getDiamond", 0f, 1f);
     }
@@ -31,8 +31,8 @@ public class PopGoodsNobgWindow : UIWindowBase
         {
             this._isclose = true;
             AnimSystem.StopAnim(base.gameObject, false);
-            AnimSystem.UguiAlpha(base.GetGameObject("ani_lay"), new float?(1f), 0f, 0.2f, 0f, InterpType.Default, true, false, RepeatType.Once, -1, null, null);
-            AnimSystem.Move(base.GetGameObject("ani_lay"), new Vector3?(Vector3.up), Vector3.up * 200f, 0f, 0.3f, true, InterpType.Default, false, RepeatType.Once, -1, null, delegate (object[] a)
+            AnimSystem.UguiAlpha(base.GetGameObject("ani_lay"), 1f, 0f, 0.2f, 0f, InterpType.Default, true, false, RepeatType.Once, -1, null, null);
+            AnimSystem.Move(base.GetGameObject("ani_lay"), Vector3.up, Vector3.up * 200f, 0f, 0.3f, true, InterpType.Default, false, RepeatType.Once, -1, null, delegate (object[] a)
             {
                 if (this._isdragon)
                 {
@@ -53,9 +53,8 @@ public class PopGoodsNobgWindow : UIWindowBase
         SingleData lineFromKey = dataTable.GetLineFromKey(id);
         if (num != 0)
         {
-            int @int = lineFromKey.GetInt("func");
-            bool flag = @int >= 10000 && @int <= 10006;
-            this._isdragon = flag;
+            int func = lineFromKey.GetInt("func");
+            this._isdragon = func >= 10000 && func <= 10006;
         }
         else
         {
@@ -64,32 +63,31 @@ public class PopGoodsNobgWindow : UIWindowBase
         base.SetActive("img_item_bg", !this._isdragon);
         if (this._isdragon)
         {
-            SingleData lineFromKey2 = PlayerModel.GetInstence().GetDragonData().GetLineFromKey(lineFromKey.GetString("func"));
-            GameObject gameObject = DragonManager.CreatGiftDragon(lineFromKey2.GetString("mold"));
-            gameObject.SetActive(false);
+            GameObject dragon = DragonManager.CreatGiftDragon(PlayerModel.GetInstence().GetDragonData().GetLineFromKey(lineFromKey.GetString("func")).GetString("mold"));
+            dragon.SetActive(false);
             DragonManager.PlayGiftDragonAnim();
-            gameObject.SetActive(true);
-            Vector3 position = gameObject.transform.position;
-            AnimSystem.Move(gameObject, new Vector3?(gameObject.transform.position - Vector3.up * 0.2f), position, 0f, 0.6f, true, InterpType.Default, false, RepeatType.Once, -1, null, null, null);
+            dragon.SetActive(true);
+            Vector3 position = dragon.transform.position;
+            AnimSystem.Move(dragon, dragon.transform.position - Vector3.up * 0.2f, position, 0f, 0.6f, true, InterpType.Default, false, RepeatType.Once, -1, null, null, null);
         }
-        int num2 = 0;
+        int tableNum = 0;
         if (num == 0)
         {
-            num2 = lineFromKey.GetInt("num");
+            tableNum = lineFromKey.GetInt("num");
             base.SetText("txt_num", lineFromKey.GetString("num"));
         }
         else
         {
             base.SetText("txt_num", num.ToString());
         }
-        int num3 = Mathf.Max(num2, num);
-        if (num3 == 99999)
+        int shownNum = Mathf.Max(tableNum, num);
+        if (shownNum == 99999)
         {
             base.SetText("txt_num", "+");
         }
-        base.SetActive("img_limited_icon", num3 == 99999);
+        base.SetActive("img_limited_icon", shownNum == 99999);
         UGUITool.set_icon(base.GetImage("img_icon"), lineFromKey.GetString("icon"), false);
-        this._timer = Timer.DelayCallBack((float)time, delegate (object[] a)
+        this._timer = Timer.DelayCallBack(time, delegate (object[] a)
         {
             this._lock = false;
             this.Btn_close(null);
