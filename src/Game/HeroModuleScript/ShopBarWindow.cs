@@ -36,10 +36,9 @@ public class ShopBarWindow : UIWindowBase
         }
         else
         {
-            int num = heal_rem_time / 60;
-            int num2 = heal_rem_time % 60;
-            string str = string.Format("{0:00} : {1:00}", num, num2);
-            base.SetText("txt_time", str);
+            int minutes = heal_rem_time / 60;
+            int seconds = heal_rem_time % 60;
+            base.SetText("txt_time", string.Format("{0:00} : {1:00}", minutes, seconds));
         }
     }
 
@@ -55,8 +54,7 @@ public class ShopBarWindow : UIWindowBase
 
         base.SetActive("img_limited", this.power == 99999);
 
-        string text = this.power.ToString();
-        base.SetText("txt_power_num", text);
+        base.SetText("txt_power_num", this.power.ToString());
     }
 
     private void Btn_power_add(InputUIOnClickEvent inputEvent)
