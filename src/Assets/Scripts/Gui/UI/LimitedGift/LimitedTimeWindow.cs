@@ -72,7 +72,7 @@ public class LimitedTimeWindow : UIWindowBase
         else
         {
             string[] list_itemid = new string[gain_nums];
-            string[] list_icon = new string[gain_nums];
+            string[] list_num = new string[gain_nums];
             for (int i = 0; i < gain_nums; ++i)
             {
                 if (string.IsNullOrEmpty(gain_items[i]))
@@ -83,7 +83,7 @@ public class LimitedTimeWindow : UIWindowBase
                 string[] get = gain_items[i].Split(':');
 
                 list_itemid[i] = get[0];
-                list_icon[i] = get[1];
+                list_num[i] = get[1];
             }
 
             for (int j = 0; j < gain_nums; ++j)
@@ -101,8 +101,8 @@ public class LimitedTimeWindow : UIWindowBase
                 _icon = data.GetString("icon");
 
 
-                int num = int.Parse(list_icon[j]);
-                item.SetText("txt_icon_num", "+ " + list_icon[j]);
+                int num = int.Parse(list_num[j]);
+                item.SetText("txt_icon_num", "+ " + list_num[j]);
                 if (num == 99999)
                 {
                     //特殊情况
