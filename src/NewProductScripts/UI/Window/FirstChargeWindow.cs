@@ -32,8 +32,8 @@ public class FirstChargeWindow : UIWindowBase
     {
         var shopData = PlayerModel.GetInstence().GetShopData();
         var itemData = PlayerModel.GetInstence().GetItemData();
-        var normalData = shopData.GetLineFromKey(((int)BuyLv.luxury).ToString());
-        var gainItems = normalData.GetStringArray("gain_items");
+        var luxuryData = shopData.GetLineFromKey(((int)BuyLv.luxury).ToString());
+        var gainItems = luxuryData.GetStringArray("gain_items");
         for (int i = 0, imax = gainItems.Length; i < imax; ++i)
         {
             var item = gainItems[i];
@@ -51,7 +51,7 @@ public class FirstChargeWindow : UIWindowBase
             UGUITool.set_icon(publicItem.GetImage("img_shop_icon"), itemDataParam.GetString("icon"),false);
             publicItem.SetText("txt_shop_num", itemArr[1]);
         }
-        SetText("txt_luxury", "$" + normalData.GetString("cost"));
+        SetText("txt_luxury", "$" + luxuryData.GetString("cost"));
     }
 
     private void ShowNormalItems()
@@ -84,8 +84,7 @@ public class FirstChargeWindow : UIWindowBase
     private void Btn_cny(InputUIOnClickEvent e)
     {
         Debug.Log(string.Format("====First Charge Buy Cny:{0}====", e.m_pram));
-        var idx = e.m_pram;
-        var cnyData = PlayerModel.GetInstence().GetShopData().GetLineFromKey(idx);
+        var cnyData = PlayerModel.GetInstence().GetShopData().GetLineFromKey(e.m_pram);
         PlayerModel.GetInstence().SendDataEvent("ClickBuyDiamond", cnyData.GetString("num"));
         ApplicationStatusManager.GetStatus<MainMenuStatus>().Buy(e, "您确定支付吗?", "已有道具");
     }
