@@ -58,21 +58,21 @@ public class LevelReuseItem : ReusingScrollItemBase {
             lv_item.SetText("txt_num_0_1_" + i, lv_index.ToString());
 
             //根据存档判断显示几颗星
-            int stages = PlayerModel.GetInstence().GetStart(lv_index);
-            bool curr = stages > 0;
+            int stars = PlayerModel.GetInstence().GetStart(lv_index);
+            bool curr = stars > 0;
             if (curr) {
                 lv_item.SetActive("img_egg_3_" + i, false);
                 lv_item.SetActive("img_egg_0_" + i, curr);
-                lv_item.SetActive("start_0_0_" + i, stages > 0 || curr);
-                lv_item.SetActive("start_0_1_" + i, stages > 1 || curr);
-                lv_item.SetActive("start_0_2_" + i, stages > 2 || curr);
-                lv_item.SetActive("start_0_3_" + i, stages > 3);
-                lv_item.SetActive("start_0_4_" + i, stages > 4);
-                lv_item.SetActive("start_on_0_0_" + i, stages > 0);
-                lv_item.SetActive("start_on_0_1_" + i, stages > 1);
-                lv_item.SetActive("start_on_0_2_" + i, stages > 2);
-                lv_item.SetActive("start_on_0_3_" + i, stages > 3);
-                lv_item.SetActive("start_on_0_4_" + i, stages > 4);
+                lv_item.SetActive("start_0_0_" + i, stars > 0 || curr);
+                lv_item.SetActive("start_0_1_" + i, stars > 1 || curr);
+                lv_item.SetActive("start_0_2_" + i, stars > 2 || curr);
+                lv_item.SetActive("start_0_3_" + i, stars > 3);
+                lv_item.SetActive("start_0_4_" + i, stars > 4);
+                lv_item.SetActive("start_on_0_0_" + i, stars > 0);
+                lv_item.SetActive("start_on_0_1_" + i, stars > 1);
+                lv_item.SetActive("start_on_0_2_" + i, stars > 2);
+                lv_item.SetActive("start_on_0_3_" + i, stars > 3);
+                lv_item.SetActive("start_on_0_4_" + i, stars > 4);
             }
             int close = PlayerModel.GetInstence().GetClearStage();
             int open = close + 1;
