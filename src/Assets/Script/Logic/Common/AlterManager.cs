@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public class AlterManager  {
-    private PopGoodsWindow alter;
+    private PopGoodsWindow popGoods;
     private PopGoodsNobgWindow pop;
 
     private static readonly AlterManager _inst = new AlterManager();
@@ -34,10 +34,10 @@ public class AlterManager  {
 	/// </summary>
     public void PopGoods(string id, int num, int time = 0)
     {
-        alter = UIManager.OpenUIWindow<PopGoodsWindow>();
-        alter.SetContent(id, num, time);
-        UIManager.ShowUI(alter);
-        alter.SetShowContent();
+        popGoods = UIManager.OpenUIWindow<PopGoodsWindow>();
+        popGoods.SetContent(id, num, time);
+        UIManager.ShowUI(popGoods);
+        popGoods.SetShowContent();
     }
     /// <summary>
 	/// pop无黑色底板
