@@ -38,13 +38,7 @@ public class PlayerModel
 
     public bool CanShowPop()
     {
-        bool canshow = false;
-
-
-        canshow = !(isopenegg || isopenshop || isopengameui || isopenfirstcharge);
-
-
-        return canshow;
+        return !(isopenegg || isopenshop || isopengameui || isopenfirstcharge);
     }
 
     
@@ -81,11 +75,7 @@ public class PlayerModel
 
     public LevelInfo GetLevelInfo(int lv)
     {
-        LevelInfo level_info = null;
-
-        level_info = LevelInfo.GetLevelDataFromID(lv);
-
-        return level_info;
+        return LevelInfo.GetLevelDataFromID(lv);
     }
 
     public DataTable GetLegenData()
@@ -641,9 +631,7 @@ public class PlayerModel
 
     public int GetNangua()
     {
-        int ret = 0;
-        ret = GetItem(106);
-        return ret;
+        return GetItem(106);
     }
     public void AddNangua(int num)
     {
@@ -652,9 +640,7 @@ public class PlayerModel
 
     public int GetCandy()
     {
-        int ret = 0;
-        ret = GetItem(107);
-        return ret;
+        return GetItem(107);
     }
     public void AddCandy(int num)
     {
@@ -1672,9 +1658,7 @@ public class PlayerModel
 
     public float GetSoundVolume()
     {
-        float ret = 1f;
-        ret= RecordManager.GetFloatRecord("PlayerInfo", c_Sound, 1f);
-        return ret;
+        return RecordManager.GetFloatRecord("PlayerInfo", c_Sound, 1f);
     }
 
     public void SaveMusicVolume(float value)
@@ -1684,9 +1668,7 @@ public class PlayerModel
 
     public float GetMusicVolume()
     {
-        float ret = 1f;
-        ret = RecordManager.GetFloatRecord("PlayerInfo", c_Music, 1f);
-        return ret;
+        return RecordManager.GetFloatRecord("PlayerInfo", c_Music, 1f);
     }
 
 
