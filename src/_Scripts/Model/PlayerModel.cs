@@ -318,7 +318,7 @@ public class PlayerModel
             return true;
         }
 
-        if (hero.unlimitStageType == 1)
+        if (hero.unlimitStageType == UnlimitType_TIME)
         {
             if (GetUnlimitStageType_time() == 0)
             {
@@ -326,7 +326,7 @@ public class PlayerModel
                 return true;
             }
         }
-        else if (hero.unlimitStageType == 2)
+        else if (hero.unlimitStageType == UnlimitType_COUNT)
         {
             if (hero.UnlimitCountDayRem > 0)
             {
@@ -720,11 +720,11 @@ public class PlayerModel
 
     public void EnterUnlimitStage()
     {
-        if (hero.unlimitStageType == 1)
+        if (hero.unlimitStageType == UnlimitType_TIME)
         {
             Set_Unlimit_rev_time(GetTimeStap());
         }
-        else if (hero.unlimitStageType == 2)
+        else if (hero.unlimitStageType == UnlimitType_COUNT)
         {
             hero.UnlimitCountDayRem = hero.UnlimitCountDayRem - 1;
             RecordManager.SaveRecord("PlayerInfo", "UnlimitCountDayRem", hero.UnlimitCountDayRem);
@@ -1238,7 +1238,7 @@ public class PlayerModel
 
     public int GetPumpkinStageLv()
     {
-        int ret = 7000;
+        int ret = LevelInfo.c_minHallowmasLevelID;
         for (int i = 7001; i < 7100; i++)
         {
             if (GetStart(i) > 0)
