@@ -925,16 +925,16 @@ public class PlayerModel
             {
                 dragonGenerate d = DataGenerateManager<dragonGenerate>.GetData(dragon_id.ToString());
 
-                int lvup1 = d.m_lvup1;
+                int lvup_cost = d.m_lvup1;
 
                 if (hero.dragon[dragon_id] == 2)
                 {
-                    lvup1 = d.m_lvup2;
+                    lvup_cost = d.m_lvup2;
                 }
 
-                if (GetDragonSoul() >= lvup1)
+                if (GetDragonSoul() >= lvup_cost)
                 {
-                    SetItem(1, -lvup1);
+                    SetItem(1, -lvup_cost);
                     do_DragonLvUp(dragon_id);
                     return true;
                 }
