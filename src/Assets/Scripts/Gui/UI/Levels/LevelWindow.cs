@@ -35,8 +35,8 @@ public class LevelWindow : UIWindowBase
     private bool islimited = false;
     private int currlv = 0;
     private int pagenum = 8;
-    private bool fb = false;
-    private float _t;
+    private bool firstLevelStarted = false;
+    private float lastBgClickTime;
 
     private float loadDiamondADTimer;
     private float c_loadDiamondADCD = 30f;
@@ -52,7 +52,7 @@ public class LevelWindow : UIWindowBase
 
     public override void OnClose()
     {
-        fb = false;
+        firstLevelStarted = false;
         MainMenuStatus.select_level = -1;
         if (rsr != null)
         {
@@ -150,10 +150,10 @@ public class LevelWindow : UIWindowBase
 
     private void Btn_first_guid(InputUIOnClickEvent inputEvent)
     {
-        if (!fb)
+        if (!firstLevelStarted)
         {
             ApplicationStatusManager.GetStatus<MainMenuStatus>().StartGameLevel(1);
-            fb = true;
+            firstLevelStarted = true;
         }
     }
 
@@ -225,12 +225,12 @@ public class LevelWindow : UIWindowBase
 
     private void Btn_img_bg(InputUIOnClickEvent inputEvent)
     {
-        Debug.Log($"{_t},{Time.time}");
-        if (Time.time - _t < 0.2f)
+        Debug.Log($"{lastBgClickTime},{Time.time}");
+        if (Time.time - lastBgClickTime < 0.2f)
         {
             Set_ScrollTo();
         }
-        _t = Time.time;
+        lastBgClickTime = Time.time;
     }
 
 
@@ -293,10 +293,10 @@ public class LevelWindow : UIWindowBase
         int lv = int.Parse(e.m_pram);
         int clear = PlayerModel.GetInstence().GetClearStage();
         int max = LevelInfo.GetAllNormalMapNum();
-        int l = clear + 1;
-        l = l >= max ? max : l;
+        int maxOpenLv = clear + 1;
+        maxOpenLv = maxOpenLv >= max ? max : maxOpenLv;
         //判断是否是可以进入的关卡
-        if (lv > l)
+        if (lv > maxOpenLv)
         {
             return;
         }
