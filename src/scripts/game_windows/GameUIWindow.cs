@@ -173,15 +173,15 @@ public class GameUIWindow : UIWindowBase
         int index = 0;
 		foreach (var a in dic)
 		{
-			UIBase _2item = CreateItem ("GameUI_btn", "lay_add_btns");
-			_2item.RemoveAllListener ();
-			_2item.SetText ("txt_num", a.Value+"");
-			_2item.SetActive ("btn_add", a.Value <= 0);
-			_2item.SetActive ("txt_num", a.Value > 0);
-			_2item.AddOnClickListener ("img_icon", UseGoods, index + "|" + a.Key.ToString ());
-			_2item.AddOnClickListener ("btn_add", Btn_add, a.Key+"");
-			game_add_btns.Add (_2item);
-			_2item.SetPosition ("GameUI_btn", 0, 0);
+			UIBase btnItem = CreateItem ("GameUI_btn", "lay_add_btns");
+			btnItem.RemoveAllListener ();
+			btnItem.SetText ("txt_num", a.Value+"");
+			btnItem.SetActive ("btn_add", a.Value <= 0);
+			btnItem.SetActive ("txt_num", a.Value > 0);
+			btnItem.AddOnClickListener ("img_icon", UseGoods, index + "|" + a.Key.ToString ());
+			btnItem.AddOnClickListener ("btn_add", Btn_add, a.Key+"");
+			game_add_btns.Add (btnItem);
+			btnItem.SetPosition ("GameUI_btn", 0, 0);
             index++;
 		}
 
@@ -319,8 +319,8 @@ public class GameUIWindow : UIWindowBase
 		if (btn_idx != -1) 
 		{
 			//判断是否存在这个物品并提示
-			int xx = PlayerModel.GetInstence().GetItem (itemid);
-			if (xx <= 0) 
+			int itemNum = PlayerModel.GetInstence().GetItem (itemid);
+			if (itemNum <= 0) 
 			{
 				AlterManager.GetInstence ().Alter("您没有这个道具!");
 				return;
@@ -333,10 +333,10 @@ public class GameUIWindow : UIWindowBase
 		GameStatus.use_item = itemid;
 	}
 
-    void ShowUseItemFX(int itemid)
+    void ShowUseItemFX(int btn_idx)
 	{
-        SetActive("img_flash_bg", itemid != -1);
-        SetActive("txt_tools_tips", itemid != -1);
+        SetActive("img_flash_bg", btn_idx != -1);
+        SetActive("txt_tools_tips", btn_idx != -1);
         GetCanvas("img_flash_bg").sortingOrder = 2;
 
         for (int i = 0; i < 5; ++i)
@@ -347,7 +347,7 @@ public class GameUIWindow : UIWindowBase
 
         GetImage("img_flash_bg").color = Color.white;
 
-        if (itemid == -1)
+        if (btn_idx == -1)
         {
             if (gimmick_backbg != null)
             {
@@ -374,15 +374,14 @@ public class GameUIWindow : UIWindowBase
             flashTween = AnimSystem.UguiAlpha(GetGameObject("img_flash_bg"), 0.6f, 1.0f, 0.3f);
         }
 
-        int temp = itemid;
-        if (GameStatus.use_item != itemid)
+        if (GameStatus.use_item != btn_idx)
         {
             if (gimmick_backbg != null)
             {
                 AnimSystem.StopAnim(gimmick_backbg);
             }
                 
-            gimmick_backbg = AnimSystem.UguiAlpha(game_add_btns[temp].GetGameObject("img_icon"), 0.6f, 1.0f, 0.5f, 0, 
+            gimmick_backbg = AnimSystem.UguiAlpha(game_add_btns[btn_idx].GetGameObject("img_icon"), 0.6f, 1.0f, 0.5f, 0, 
                 InterpType.Default, false, false, RepeatType.PingPang);
 
             if (Scale != null)
@@ -390,7 +389,7 @@ public class GameUIWindow : UIWindowBase
                 AnimSystem.StopAnim(Scale);
             }
 
-            Scale = AnimSystem.Scale(game_add_btns[temp].GetGameObject("img_icon"), Vector2.one, Vector2.one * 1.2f, 0.4f, 
+            Scale = AnimSystem.Scale(game_add_btns[btn_idx].GetGameObject("img_icon"), Vector2.one, Vector2.one * 1.2f, 0.4f, 
                 InterpType.Default, false, RepeatType.PingPang);
         }
 	}
@@ -428,9 +427,9 @@ public class GameUIWindow : UIWindowBase
 
 	void Step(params System.Object[] args)
 	{
-		int maxtime = Game.GetInstence().Players_max_click;
-		SetText ("txt_step_num", maxtime.ToString ());
-		if (maxtime == 5 && GameStatus.isGameing)
+		int maxstep = Game.GetInstence().Players_max_click;
+		SetText ("txt_step_num", maxstep.ToString ());
+		if (maxstep == 5 && GameStatus.isGameing)
 			Drop_Time_Clock (5);
 	}
 
