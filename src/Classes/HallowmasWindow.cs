@@ -136,7 +136,7 @@ public class HallowmasWindow:UIWindowBase {
     private void UpdatePlayerInfo() {
         SetText("txt_pumpkin", PlayerModel.GetInstence().GetNangua().ToString());
         SetText("txt_candy", PlayerModel.GetInstence().GetCandy().ToString());
-        maxLevel = PlayerModel.GetInstence().GetPumpkinStageLv() - 7000;
+        maxLevel = PlayerModel.GetInstence().GetPumpkinStageLv() - LevelInfo.c_minHallowmasLevelID;
         N_page = (maxLevel-1)/10;//计算页数
     }
     /// <summary>
@@ -258,7 +258,7 @@ public class HallowmasWindow:UIWindowBase {
     /// </summary>
     /// <param name="localLevel"></param>
     private void GetRewardData(int localLevel, UIBase item) {
-        var level = (localLevel + 7000 + 1).ToString();
+        var level = (localLevel + LevelInfo.c_minHallowmasLevelID + 1).ToString();
         UpdateRewardData();
         //表格里存在此关卡奖励
         if (rewardDataTable.ContainsKey(level)) {
@@ -295,9 +295,9 @@ public class HallowmasWindow:UIWindowBase {
     /// 进入万圣节关卡
     /// </summary>
     private void Btn_EnterLevel(InputUIOnClickEvent inputEvent) {
-        int localLevel = int.Parse(inputEvent.m_pram) + 1 + 7000;
-        Debug.Log("进入万圣节关卡"+localLevel);
-        ApplicationStatusManager.GetStatus<MainMenuStatus>().Level2StarGame4Halloween(localLevel);
+        int level = int.Parse(inputEvent.m_pram) + 1 + LevelInfo.c_minHallowmasLevelID;
+        Debug.Log("进入万圣节关卡"+level);
+        ApplicationStatusManager.GetStatus<MainMenuStatus>().Level2StarGame4Halloween(level);
     }
     /// <summary>
     /// 领取关卡礼物
@@ -305,8 +305,8 @@ public class HallowmasWindow:UIWindowBase {
     /// <param name="inputEvent"></param>
     private void Btn_GetGift(InputUIOnClickEvent inputEvent) {
         int Level = int.Parse(inputEvent.m_pram) + 1;
-        int level = Level + 7000;
-        Debug.Log(level - 7000 + "----" + maxLevel);
+        int level = Level + LevelInfo.c_minHallowmasLevelID;
+        Debug.Log(level - LevelInfo.c_minHallowmasLevelID + "----" + maxLevel);
         if(PlayerModel.GetInstence().LoadInfo(c_giftData + Level) == 0 && Level < maxLevel) {
             Debug.Log("领取关卡礼物"+level);
             PlayerModel.GetInstence().SaveInfo(c_giftData + Level, 1);
