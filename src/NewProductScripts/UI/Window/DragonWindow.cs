@@ -80,35 +80,35 @@ public class DragonWindow : UIWindowBase
 
         UpdateDragonInfo(null, "none", 0);
 
-        var lvl = 0;
+        var headIndex = 0;
 
         var defaultNum = 0;
 
-        var defadefaultHeadID = 0;
+        var defaultHeadID = 0;
         foreach (var dIt in PlayerModel.hero.dragon)
         {
-            if (lvl == 0)
+            if (headIndex == 0)
             {
-                defadefaultHeadID = dIt.Key;//选中界面上的第一个
+                defaultHeadID = dIt.Key;//选中界面上的第一个
                 defaultNum = 0;
             }
 
             var dragonGen = DataGenerateManager<dragonGenerate>.GetData(dIt.Key.ToString());
 
-            dragonHead[lvl].UpdateIcon(dragonGen.m_head, dIt.Key);
+            dragonHead[headIndex].UpdateIcon(dragonGen.m_head, dIt.Key);
             if (dIt.Key == PlayerModel.hero.active_dragon)
             {
-                defaultNum = lvl;
+                defaultNum = headIndex;
                 GetGameObject("img_light").SetActive(true);
                 GetGameObject("btn_fighted").SetActive(true);
-                dragonHead[lvl].Select(true);
-                defadefaultHeadID = dIt.Key;
+                dragonHead[headIndex].Select(true);
+                defaultHeadID = dIt.Key;
             }
 
-            ++lvl;
+            ++headIndex;
         }
 
-        UpdateDragon(defadefaultHeadID);
+        UpdateDragon(defaultHeadID);
         nowSelectHead = defaultNum;
         return;
     }
@@ -223,10 +223,10 @@ public class DragonWindow : UIWindowBase
 
     void UpdateDragonInfo(string dragonID, string name, int level)
     {
-        var dragonGen = (dragonGenerate)null;
+        dragonGenerate dragonGen = null;
         if ((dragonID != null) && (dragonID != "0"))
         {
-            dragonGen = DataGenerateManager<dragonGenerate>.GetData(dragonID.ToString());
+            dragonGen = DataGenerateManager<dragonGenerate>.GetData(dragonID);
             GetGameObject("btn_max").SetActive(false);
 
 			if (level == 1)
