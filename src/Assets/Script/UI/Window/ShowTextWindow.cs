@@ -116,7 +116,7 @@ public class ShowTextWindow : UIWindowBase
         Texture2D MyTexture = ResourceManager.Load(LDG.m_icon) as Texture2D;
         Sprite icon = Sprite.Create(MyTexture, new Rect(0, 0, MyTexture.width, MyTexture.height), Vector2.one * 0.5f);
 
-        Box start = BoxManager.GetInstance().all_back_box[(int)boxDatas.X, (int)boxDatas.Y];
+        Box start = BoxManager.GetInstance().all_back_box[boxDatas.X, boxDatas.Y];
         Vector3 startPosition = start.transform.position;
 
         Vector3 topos = BoxManager.GetInstance().GetCubsPos(int.Parse(LDG.m_key));
@@ -155,7 +155,7 @@ public class ShowTextWindow : UIWindowBase
         {
             toPos = c_dragonSoulPos;
         }
-        Box start = BoxManager.GetInstance().all_back_box[( int ) boxDatas.X, ( int ) boxDatas.Y];
+        Box start = BoxManager.GetInstance().all_back_box[boxDatas.X, boxDatas.Y];
         Vector3 startPosition = start.transform.position;
         GameObject animobj = GameObjectManager.CreateGameObjectByPool(fxName, go_showTexturePos, true);
         animobj.transform.localScale = Vector3.one;       
@@ -221,8 +221,8 @@ public class ShowTextWindow : UIWindowBase
     {
         GameObject animObject = arg[0] as GameObject;
         Vector3    toPos      = (arg[1] as Vector3?).HasValue ? (arg[1] as Vector3?).Value : Vector3.zero;
-        float[]    time       = new float[] { 0.4f, 0f };
-        AnimSystem.BezierMove(animObject, animObject.transform.position , toPos , 0.5f , time , 0, InterpType.InOutExpo , false , PathType.Bezier2, TexturePass3,arg);
+        float[]    bezierControl = new float[] { 0.4f, 0f };
+        AnimSystem.BezierMove(animObject, animObject.transform.position , toPos , 0.5f , bezierControl , 0, InterpType.InOutExpo , false , PathType.Bezier2, TexturePass3,arg);
         AnimSystem.Move(animObject, animObject.transform.position, toPos, 0, 0.5f, false, InterpType.Default, false, RepeatType.Once, -1, default(AnimCallBack), TexturePass3, arg);
         AnimSystem.Scale(animObject, Vector3.one * 1.1f, Vector3.one * 1.1f, 1.5f, InterpType.InoutCubic, false, RepeatType.Once , -1, 0f);
     }
