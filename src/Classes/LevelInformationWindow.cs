@@ -108,9 +108,9 @@ public class LevelInformationWindow : UIWindowBase {
     /// </summary>
     /// <param name="e"></param>
     private void Use_Item(InputUIOnClickEvent e) {
-        int own = int.Parse(e.m_pram);
+        int itemId = int.Parse(e.m_pram);
         ShoppingWindow.btn_idx = ShoppingWindow.Shopping.props;
-        SingleData data = PlayerModel.GetInstence().GetShopIdUseItemId(own);
+        SingleData data = PlayerModel.GetInstence().GetShopIdUseItemId(itemId);
         if (data != null) {
             ShoppingWindow.set_shop_id = data.GetInt("id");
         }
@@ -124,7 +124,7 @@ public class LevelInformationWindow : UIWindowBase {
     /// </summary>
     private void Set_Start() {
         int index = 0;
-        int stages = PlayerModel.GetInstence().GetStart(currlv);
+        int stars = PlayerModel.GetInstence().GetStart(currlv);
 
         // 隐藏全部
         for (index = 0; index < 3; index++) {
@@ -132,7 +132,7 @@ public class LevelInformationWindow : UIWindowBase {
         }
         // 显示获得的
         for (index = 1; index < 4; index++) {
-            if (index > stages) {
+            if (index > stars) {
                 break;
             }
             SetActive("start_on_" + (index - 1), true);
