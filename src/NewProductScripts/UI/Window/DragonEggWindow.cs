@@ -29,18 +29,18 @@ public class DragonEggWindow: UIWindowBase
 		InitADOpen ();//AD 开启龙蛋广告
     }
 	private delegate void degg();
-	void Sheak(int j = 5,degg d = null){
+	void Sheak(int times = 5,degg callBack = null){
 		int i = 0;
 		AnimSystem.Rotate (GetGameObject ("btn_egg"),new Vector3 (0f,0f,7f),new Vector3(0f,0f,0f),0.1f,0,true,InterpType.Default,false,RepeatType.PingPang,5,delegate (object[] c) {
 			i++;
 			if(i>=5){
 				Timer.DelayCallBack (0.3f, delegate(object[] k) {
-					if(j<=0){
-						if(d != null){
-							d();
+					if(times<=0){
+						if(callBack != null){
+							callBack();
 						}
 					}else{
-						Sheak((j - Random.Range(1,5)),d);
+						Sheak((times - Random.Range(1,5)),callBack);
 					}
 				});
 			}
@@ -62,8 +62,8 @@ public class DragonEggWindow: UIWindowBase
 		bool isAD = (e==null);
 		SetEnabeled ("btn_close",!_lock);
 		int dragonsoul = PlayerModel.GetInstence ().GetDragonSoul ();
-		PlayerModel.item_info i = PlayerModel.GetInstence ().ChoseItemLoot (isAD);
-		if (dragonsoul < i.need_soul || dragonsoul <= 0) {
+		PlayerModel.item_info item = PlayerModel.GetInstence ().ChoseItemLoot (isAD);
+		if (dragonsoul < item.need_soul || dragonsoul <= 0) {
 			if(!isAD){
 				AlterManager.GetInstence().Alter ("Not enough DragonSoul", null);
 				_lock = false;
@@ -71,8 +71,8 @@ public class DragonEggWindow: UIWindowBase
 				return;
 			}
 		}
-		PlayerModel.GetInstence ().Lotto_Add_Item_No_Event (i);
-		if (i.item_id == -1 && i.item_num == -1) {
+		PlayerModel.GetInstence ().Lotto_Add_Item_No_Event (item);
+		if (item.item_id == -1 && item.item_num == -1) {
 			Timer.DelayCallBack (0.5f, delegate(object[] o) {
 				_lock = false;
 				SetEnabeled ("btn_close",!_lock);
@@ -92,7 +92,7 @@ public class DragonEggWindow: UIWindowBase
 
 			Timer.DelayCallBack(1, delegate (object[] o)
 			{
-				AlterManager.GetInstence().PopGoods(i.item_id.ToString(), i.item_num,2);
+				AlterManager.GetInstence().PopGoods(item.item_id.ToString(), item.item_num,2);
 				GameObject effect = GameObjectManager.CreateGameObjectByPool("Effect_Loongdan03", GetGameObject("lay_eff_egg"));
 				GameObjectManager.DestroyGameObjectByPool(effect, 4);
 				effect.transform.localScale= Vector3.one;
@@ -105,7 +105,7 @@ public class DragonEggWindow: UIWindowBase
 
 					Timer.DelayCallBack(0.3f, delegate (object[] k)
 					{
-						AlterManager.GetInstence().PopGoods(i.item_id.ToString(), i.item_num,2);
+						AlterManager.GetInstence().PopGoods(item.item_id.ToString(), item.item_num,2);
 					});
 					Timer.DelayCallBack (0.6f, delegate (object[] k) {
 						GlobalEvent.DispatchEvent (PlayerModel.PlayerModelEvents.hero_property_change);
