@@ -471,12 +471,12 @@ public class LevelWindow : UIWindowBase
         if (GetGameObject("btn_limited").activeSelf)
         {
             //倒计时显示
-            if (PlayerModel.GetInstence().GetUnlimitStageType() == 1)
+            if (PlayerModel.GetInstence().GetUnlimitStageType() == PlayerModel.UnlimitType_TIME)
             {
                 SetActive("txt_endLessNum", false);
                 endLessTime = PlayerModel.GetInstence().GetUnlimitStageType_time();
             }
-            else if (PlayerModel.GetInstence().GetUnlimitStageType() == 2)
+            else if (PlayerModel.GetInstence().GetUnlimitStageType() == PlayerModel.UnlimitType_COUNT)
             {
                 SetActive("txt_endLessNum", true);
                 endLessTime = 0;
@@ -526,7 +526,7 @@ public class LevelWindow : UIWindowBase
 
             //有无限模式时间显示时间
             go_endLessTime.SetActive(true);
-            if (PlayerModel.GetInstence().GetUnlimitStageType() == 1)
+            if (PlayerModel.GetInstence().GetUnlimitStageType() == PlayerModel.UnlimitType_TIME)
             {
                 go_endLessCount.SetActive(false);
             }
