@@ -188,14 +188,14 @@ public class Game
                 }
             }
         }
-        int max = RandomService.GetRand(0, countsMax);
+        int rand = RandomService.GetRand(0, countsMax);
         int cur_count = 0;
         for (int i = 0; i < copy_unlimit_group.Count; i++)
         {
             if (!copy_unlimit_group[i].is_maxNum)
             {
                 cur_count += copy_unlimit_group[i].weight * 10000;
-                if (max <= cur_count)
+                if (rand <= cur_count)
                 {
                     return copy_unlimit_group[i].ID;
                 }
@@ -390,14 +390,14 @@ public class Game
                 }
             }
         }
-        int max = RandomService.GetRand(0, countsMax);
+        int rand = RandomService.GetRand(0, countsMax);
         int cur_count = 0;
         for (int i = 0; i < copy_unlimit_group.Count; i++)
         {
             if (!copy_unlimit_group[i].is_maxNum)
             {
                 cur_count += copy_unlimit_group[i].weight * 10000;
-                if (max <= cur_count)
+                if (rand <= cur_count)
                 {
                     return copy_unlimit_group[i].ID;
                 }
@@ -524,13 +524,13 @@ public class Game
         }
         check_boxdata();
         magic_count = 0;
-        int masmods = RecordManager.GetIntRecord("SP_MODE", "SP_MODE", -1);
-        if (masmods == -1)
+        int sp_mode = RecordManager.GetIntRecord("SP_MODE", "SP_MODE", -1);
+        if (sp_mode == -1)
         {
             RecordManager.SaveRecord("SP_MODE", "SP_MODE", 0);
-            masmods = 0;
+            sp_mode = 0;
         }
-        if (masmods == 0)
+        if (sp_mode == 0)
         {
             is_super_mode = false;
         }
@@ -613,13 +613,13 @@ public class Game
         copy_all_box();
         check_boxdata();
         magic_count = 0;
-        int masmods = RecordManager.GetIntRecord("SP_MODE", "SP_MODE", -1);
-        if (masmods == -1)
+        int sp_mode = RecordManager.GetIntRecord("SP_MODE", "SP_MODE", -1);
+        if (sp_mode == -1)
         {
             RecordManager.SaveRecord("SP_MODE", "SP_MODE", 0);
-            masmods = 0;
+            sp_mode = 0;
         }
-        if (masmods == 0)
+        if (sp_mode == 0)
         {
             is_super_mode = false;
         }
@@ -1381,8 +1381,8 @@ public class Game
         string eliminate_key = (fb.Data.GetInt("eliminateTeam") + 10).ToString();
         for (int x = 0; x < tem.Count; x++)
         {
-            string[] he = tem[x].Data.GetStringArray("eliminateWay");
-            if (he.Contains("2") || he.Contains(eliminate_key))
+            string[] eliminate_ways = tem[x].Data.GetStringArray("eliminateWay");
+            if (eliminate_ways.Contains("2") || eliminate_ways.Contains(eliminate_key))
             {
                 res.Add(tem[x]);
             }
@@ -2972,29 +2972,29 @@ public class Game
 
     private int GetRandCandyNum()
     {
-        int ten = RandomService.GetRand(0, 10000);
+        int rand = RandomService.GetRand(0, 10000);
         int now_result = 1;
-        if (ten < rate_candy3)
+        if (rand < rate_candy3)
         {
             now_result = 3;
         }
-        else if (ten < rate_candy4)
+        else if (rand < rate_candy4)
         {
             now_result = 4;
         }
-        else if (ten < rate_candy5)
+        else if (rand < rate_candy5)
         {
             now_result = 5;
         }
-        else if (ten < rate_candy6)
+        else if (rand < rate_candy6)
         {
             now_result = 6;
         }
-        else if (ten < rate_candy7)
+        else if (rand < rate_candy7)
         {
             now_result = 7;
         }
-        else if (ten < rate_candy8)
+        else if (rand < rate_candy8)
         {
             now_result = 8;
         }
@@ -3113,12 +3113,12 @@ public class Game
             List<BoxData> new_Evil = new List<BoxData>();
             for (int i = 0; i < Evil.Count; i++)
             {
-                BoxData adfdfb = new BoxData();
-                adfdfb.X = Evil[i].X;
-                adfdfb.Y = Evil[i].Y;
-                adfdfb.SetData(30060);
-                adfdfb.evilmoves = Evil[i].evilmoves;
-                new_Evil.Add(adfdfb);
+                BoxData evil_fb = new BoxData();
+                evil_fb.X = Evil[i].X;
+                evil_fb.Y = Evil[i].Y;
+                evil_fb.SetData(30060);
+                evil_fb.evilmoves = Evil[i].evilmoves;
+                new_Evil.Add(evil_fb);
             }
             BoxManager.GetInstance().CreatPoPo(fb_old, new_Evil, Box.Layer.front, () =>
               {
@@ -3217,8 +3217,8 @@ public class Game
     private void try_reset_box()
     {
         bool gogo_send = true;
-        bool fe_check = PreCompBox();
-        if (!fe_check)
+        bool no_move = PreCompBox();
+        if (!no_move)
         {
             gogo_send = false;
         }
@@ -3855,14 +3855,14 @@ public class Game
     {
         BoxData fb = null;
         SingleData s = PlayerModel.GetInstence().GetLegenData().GetLineFromKey(id.ToString());
-        int[] xz1 = s.GetIntArray("background");
-        int[] xz2 = s.GetIntArray("covers");
-        int[] xz3 = s.GetIntArray("upground");
+        int[] back = s.GetIntArray("background");
+        int[] active = s.GetIntArray("covers");
+        int[] foreground = s.GetIntArray("upground");
         bool is_null = s.GetInt("type") == 0;
 
-        bool is_zz_back = xz1[0] == 0 ? false : true;
-        bool is_zz_box = xz2[0] == 0 ? false : true;
-        bool is_zz_front = xz3[0] == 0 ? false : true;
+        bool hasback = back[0] == 0 ? false : true;
+        bool haveactive = active[0] == 0 ? false : true;
+        bool hasfront = foreground[0] == 0 ? false : true;
         string txt_back = string.Empty;
         string txt_box = string.Empty;
         if (is_null)
@@ -3889,7 +3889,7 @@ public class Game
         {
             INC_all_back_data[x, y] = true;
         }
-        if (is_zz_box)
+        if (haveactive)
         {
             BoxData fbd = new BoxData();
             int s__id = id;
@@ -3911,7 +3911,7 @@ public class Game
             fbd.is_null = true;
             INC_all_box_data[x, y] = fbd;
         }
-        if (is_zz_front)
+        if (hasfront)
         {
             BoxData fbd = new BoxData();
             fbd.SetData(id);
