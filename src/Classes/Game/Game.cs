@@ -87,8 +87,7 @@ public class Game
         public void SetData(int id)
         {
             boxdatas = PlayerModel.GetInstence().GetLegenData();
-            SingleData LineData = PlayerModel.GetInstence().GetLegenData().GetLineFromKey(id.ToString());
-            Data = LineData;
+            Data = PlayerModel.GetInstence().GetLegenData().GetLineFromKey(id.ToString());
         }
     }
 
@@ -971,7 +970,7 @@ public class Game
         }
         if (now_star == 3)
         {
-            now_score_per = 0.75f + now_score / ((float)BoxManager.GetInstance().lvinfo.m_starsThreshold[2] * 1.5f) * 0.25f;
+            now_score_per = 0.75f + now_score / (BoxManager.GetInstance().lvinfo.m_starsThreshold[2] * 1.5f) * 0.25f;
         }
         else if (now_star == 2)
         {
@@ -1771,8 +1770,7 @@ public class Game
     {
         if (PlayerModel.GetInstence().GetItem(GameStatus.use_item) > 0)
         {
-            string sound = DataGenerateManager<itemGenerate>.GetData(GameStatus.use_item.ToString()).m_sound;
-            PlayAudio.PlayFX(sound);
+            PlayAudio.PlayFX(DataGenerateManager<itemGenerate>.GetData(GameStatus.use_item.ToString()).m_sound);
             PlayerModel.GetInstence().SetItem(GameStatus.use_item, -1);
             GlobalEvent.DispatchEvent(GameStatus.GameEvents.event_4_use_item);
         }
@@ -2928,8 +2926,7 @@ public class Game
 
     private BoxData MergeBox(int Count, BoxData fb)
     {
-        int boxID = GetBombTypeID(Count, fb);
-        return SetCube(boxID, fb);
+        return SetCube(GetBombTypeID(Count, fb), fb);
     }
 
     private BoxData SetCube(int newid, BoxData fb)
@@ -3030,8 +3027,7 @@ public class Game
             {
                 if (!all_box_data[Candy[i].X, Candy[i].Y].is_null)
                 {
-                    BoxData adfb = new BoxData();
-                    all_box_data[Candy[i].X, Candy[i].Y] = adfb;
+                    all_box_data[Candy[i].X, Candy[i].Y] = new BoxData();
                     all_box_data[Candy[i].X, Candy[i].Y].is_socore = true;
                     all_box_data[Candy[i].X, Candy[i].Y].X = Candy[i].X;
                     all_box_data[Candy[i].X, Candy[i].Y].Y = Candy[i].Y;
@@ -3095,8 +3091,7 @@ public class Game
             {
                 if (!all_box_data[Evil[i].X, Evil[i].Y].is_null)
                 {
-                    BoxData adfb = new BoxData();
-                    all_box_data[Evil[i].X, Evil[i].Y] = adfb;
+                    all_box_data[Evil[i].X, Evil[i].Y] = new BoxData();
                     all_box_data[Evil[i].X, Evil[i].Y].is_socore = true;
                     all_box_data[Evil[i].X, Evil[i].Y].X = Evil[i].X;
                     all_box_data[Evil[i].X, Evil[i].Y].Y = Evil[i].Y;
@@ -3628,8 +3623,7 @@ public class Game
                         {
                             if (all_front_data[ret_boxs[f].X, ret_boxs[f].Y] == null)
                             {
-                                BoxData so = new BoxData();
-                                all_front_data[ret_boxs[f].X, ret_boxs[f].Y] = so;
+                                all_front_data[ret_boxs[f].X, ret_boxs[f].Y] = new BoxData();
                                 all_front_data[ret_boxs[f].X, ret_boxs[f].Y].is_socore = true;
                                 all_front_data[ret_boxs[f].X, ret_boxs[f].Y].X = ret_boxs[f].X;
                                 all_front_data[ret_boxs[f].X, ret_boxs[f].Y].Y = ret_boxs[f].Y;
@@ -3691,8 +3685,7 @@ public class Game
                     {
                         if (all_front_data[ret_boxs[f].X, ret_boxs[f].Y] == null)
                         {
-                            BoxData so = new BoxData();
-                            all_front_data[ret_boxs[f].X, ret_boxs[f].Y] = so;
+                            all_front_data[ret_boxs[f].X, ret_boxs[f].Y] = new BoxData();
                             all_front_data[ret_boxs[f].X, ret_boxs[f].Y].is_socore = true;
                             all_front_data[ret_boxs[f].X, ret_boxs[f].Y].X = ret_boxs[f].X;
                             all_front_data[ret_boxs[f].X, ret_boxs[f].Y].Y = ret_boxs[f].Y;
@@ -3749,8 +3742,7 @@ public class Game
 
     private List<BoxData> Combin(BoxData b)
     {
-        List<BoxData> results = FindConnectColor(b);
-        return results;
+        return FindConnectColor(b);
     }
 
     private List<BoxData> FindConnectColor(BoxData box)
@@ -3822,8 +3814,7 @@ public class Game
             for (int y = 0; y < mapw; y++)
             {
                 int id = Inc_map[maph - x - 1, y];
-                SingleData k = PlayerModel.GetInstence().GetLegenData().GetLineFromKey(id.ToString());
-                if (k == null)
+                if (PlayerModel.GetInstence().GetLegenData().GetLineFromKey(id.ToString()) == null)
                 {
                     BASE_Inc_all_box[y, x] = null;
                     BASE_Inc_all_back_box[y, x] = null;
