@@ -1169,7 +1169,7 @@ public class Game
                     {
                         ok = false;
                     }
-                    else if (all_box_data[i, j].Data.GetInt("type") == 3)
+                    else if (all_box_data[i, j].Data.GetInt("type") == (int)BoxState.MAGIC)
                     {
                         ok = false;
                     }
@@ -1882,7 +1882,7 @@ public class Game
 
                 dec_limit_cout = true;
             }
-            else if (fb.Data.GetInt("type") == 3)
+            else if (fb.Data.GetInt("type") == (int)BoxState.MAGIC)
             {
                 List<BoxData> bombbox = GetLinkPointGroup(fb);
                 if (bombbox.Count == 1)
@@ -2250,7 +2250,7 @@ public class Game
         int supercount = 0;
         for (int i = 0; i < boxs.Count; i++)
         {
-            if (boxs[i].Data.GetInt("type") == 3)
+            if (boxs[i].Data.GetInt("type") == (int)BoxState.MAGIC)
             {
                 magiccount += 1;
                 magic_box_func = boxs[i].Data.GetInt("bombAndMagicBox");
@@ -2556,7 +2556,7 @@ public class Game
                                     score_rem.Add(tem[xc]);
                                 }
                             }
-                            else if (tem[xc].Data.GetInt("type") == 3)
+                            else if (tem[xc].Data.GetInt("type") == (int)BoxState.MAGIC)
                             {
                                 BoxData _fb = new BoxData();
                                 _fb.X = tem[xc].X;
@@ -3009,7 +3009,7 @@ public class Game
             {
                 if (close_box[i].Data.GetStringArray("infect").Contains("1"))
                 {
-                    all_box_data[close_box[i].X, close_box[i].Y].SetData(30000);
+                    all_box_data[close_box[i].X, close_box[i].Y].SetData(LevelInfo.c_ice);
                     BoxManager.GetInstance().RemoveBox(close_box[i], Box.Layer.active);
                     BoxManager.GetInstance().CreateBoxOnClickPoint(all_box_data[close_box[i].X, close_box[i].Y]);
                     break;
@@ -3849,7 +3849,7 @@ public class Game
         int[] back = s.GetIntArray("background");
         int[] active = s.GetIntArray("covers");
         int[] foreground = s.GetIntArray("upground");
-        bool is_null = s.GetInt("type") == 0;
+        bool is_null = s.GetInt("type") == (int)BoxType.Null;
 
         bool hasback = back[0] == 0 ? false : true;
         bool haveactive = active[0] == 0 ? false : true;
@@ -3884,7 +3884,7 @@ public class Game
         {
             BoxData fbd = new BoxData();
             int s__id = id;
-            if (id == 30003)
+            if (id == LevelInfo.c_normal)
             {
                 s__id = GlobalRand();
             }
@@ -4002,7 +4002,7 @@ public class Game
     private void NextEndlessStage()
     {
         Debug.Log(string.Format("==NextEndlessStage=>{0}", now_lv));
-        if (now_lv == LevelInfo.GetAllEndlessMapNum() + 5000)
+        if (now_lv == LevelInfo.GetAllEndlessMapNum() + LevelInfo.c_minEndlessLevelID)
         {
             set_can_click(false);
             Timer.DestroyTimer("auto_unlock_check");
@@ -4010,7 +4010,7 @@ public class Game
             return;
         }
         now_lv += 1;
-        rec_endless_max_stage = now_lv - 5000;
+        rec_endless_max_stage = now_lv - LevelInfo.c_minEndlessLevelID;
         Debug.Log(string.Format("==ScrollBox=>{0}", now_lv));
         BoxManager.GetInstance().ScrollBox();
         set_can_click(false);
