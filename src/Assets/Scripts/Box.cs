@@ -149,14 +149,14 @@ public partial class Box : UIBase
 			sps[i].sortingLayerName=layer;
 		}
 	}
-	public void SetStyle(string color)
+	public void SetStyle(string icon)
 	{
 		UIBase uib1=CreateItem("img_icon","lay_icon");
 		uib1.RectTransform.anchoredPosition3D=Vector3.zero;
 		GameObject child = uib1.GetGameObject("Sprite");
 		SpriteRenderer sri=child.GetComponent<SpriteRenderer>(); 
 		sri.color = Color.white;
-		UGUITool.set_SpriteRender(child,color);
+		UGUITool.set_SpriteRender(child,icon);
 		sps.Add(sri);
 		if (layer == Layer.active || layer == Layer.front)
 		{
@@ -208,12 +208,12 @@ public partial class Box : UIBase
 		id=sd.GetInt("ID");
 		SingleData sdsz=null;
 		int[] upList = new int[0];
-		int iii=0;
+		int count=0;
 		if(l==Layer.front)
 		{
 			upList = sd.GetIntArray("upground");
-			iii=upList.Length;
-			for(int i=0;i<iii;i++)
+			count=upList.Length;
+			for(int i=0;i<count;i++)
 			{
 				int bid=upList[i];
 				if(bid==0)
@@ -242,8 +242,8 @@ public partial class Box : UIBase
 			else
 			{
 				upList = sd.GetIntArray("background");
-				iii=upList.Length;
-				for(int i=0;i<iii;i++)
+				count=upList.Length;
+				for(int i=0;i<count;i++)
 				{
 					int bid=upList[i];
 					if(bid==0)
@@ -260,24 +260,24 @@ public partial class Box : UIBase
 		{
 			SetActive("img_face_icon",false);
 			upList = sd.GetIntArray("covers");
-			int iiii=upList.Length;
+			int coverCount=upList.Length;
 			int bid=0;
-			for(int ii=0;ii<iiii;ii++)
+			for(int ii=0;ii<coverCount;ii++)
 			{
-				int bdd=upList[ii];
-				if(bdd==0)
+				int coverID=upList[ii];
+				if(coverID==0)
 					continue;
-				if(bdd==30003)
+				if(coverID==30003)
 				{
 					int type=sd.GetInt("type");
 					if(type==66)
 					{
 						int[] listID=sd.GetIntArray("randomlist");
-						int jjlen=listID.Length;
-						bid=listID[UnityEngine.Random.Range(0,jjlen)];//随机
+						int listLen=listID.Length;
+						bid=listID[UnityEngine.Random.Range(0,listLen)];//随机
 						SingleData sdsz2=boxdatas.GetLineFromKey(bid+"");
-						int iiasss=sdsz2.GetIntArray("covers").Length;
-						for(int i=0;i<iiasss;i++)
+						int coverCount2=sdsz2.GetIntArray("covers").Length;
+						for(int i=0;i<coverCount2;i++)
 						{
 							int bid2=sdsz2.GetIntArray("covers")[i];
 							SingleData sdsz22=boxdatas.GetLineFromKey(bid2+"");
@@ -297,11 +297,11 @@ public partial class Box : UIBase
 				}
 				else
 				{
-					sdsz=boxdatas.GetLineFromKey(bdd+"");
+					sdsz=boxdatas.GetLineFromKey(coverID+"");
 					SetStyle(sdsz.GetString("icon"));
 
-					id=bdd;
-					if(iiii>1)
+					id=coverID;
+					if(coverCount>1)
 					{//表示是随机颜色  判断类型
 						id=sd.GetInt("ID");
 					}
