@@ -174,9 +174,8 @@ public partial class Box : UIBase
 	public void SetData(int id)
 	{
 		CleanItem();
-		boxdatas=(DataTable)PlayerModel.GetInstence().GetLegenData();
-		SingleData sds=boxdatas.GetLineFromKey(id+"");
-		Data=sds;
+		boxdatas=PlayerModel.GetInstence().GetLegenData();
+		Data=boxdatas.GetLineFromKey(id+"");
 	}
 	/// <summary>
 	/// 设置宝箱表现
@@ -204,7 +203,7 @@ public partial class Box : UIBase
 		sps=new List<SpriteRenderer>();
 		Data=sd;
 
-		boxdatas=(DataTable)PlayerModel.GetInstence().GetLegenData();
+		boxdatas=PlayerModel.GetInstence().GetLegenData();
 		id=sd.GetInt("ID");
 		SingleData sdsz=null;
 		int[] upList = new int[0];
