@@ -266,7 +266,7 @@ public partial class Box : UIBase
 				int coverID=upList[ii];
 				if(coverID==0)
 					continue;
-				if(coverID==30003)
+				if(coverID==LevelInfo.c_normal)
 				{
 					int type=sd.GetInt("type");
 					if(type==66)
