@@ -635,13 +635,13 @@ public class BoxManager
         for (int i = 0; i < temps.Count; i++)
         {
             all_box[temps[i].x, temps[i].y] = temps[i];
-            int z = temps[i].Move();
-            if(downY < z)
+            int distance = temps[i].Move();
+            if(downY < distance)
             {
-                downY = z;
+                downY = distance;
             }
         }
-        maxMoveY = MoveTime(downY);
+        maxMoveTime = MoveTime(downY);
 
         if (fun != null)
         {
@@ -972,7 +972,7 @@ public class BoxManager
 
             // 效果的数量
             num = specialdieFx.Length;
-            SetBoomFx _boomioe = delegate (string difx, Vector3 pos2)
+            SetBoomFx setBoomFx = delegate (string difx, Vector3 pos2)
             {
                 GameObject fxgo = null;
                 fxgo = GameObjectManager.CreateGameObjectByPool(difx, null);
@@ -988,7 +988,7 @@ public class BoxManager
                 if (num == 1)
                 {
                     tempV = Vector3.up * 0.04f;
-                    _boomioe(specialdieFx[j], pos + tempV);
+                    setBoomFx(specialdieFx[j], pos + tempV);
                     break;
                 }
                 if (j % 2 == 0)
@@ -1004,15 +1004,15 @@ public class BoxManager
 
                     if (startbox.Y - 1 >= 0 && j == 0)
                     {
-                        _boomioe(specialdieFx[j], pos + tempV);
+                        setBoomFx(specialdieFx[j], pos + tempV);
                     }
                     if (startbox.Y >= 0 && j == 2)
                     {
-                        _boomioe(specialdieFx[j], pos + tempV);
+                        setBoomFx(specialdieFx[j], pos + tempV);
                     }
                     if (startbox.Y + 1 < maph && j == 4)
                     {
-                        _boomioe(specialdieFx[j], pos + tempV);
+                        setBoomFx(specialdieFx[j], pos + tempV);
                     }
                 }
                 if (j % 2 != 0)
@@ -1028,15 +1028,15 @@ public class BoxManager
 
                     if (startbox.X - 1 >= 0 && j == 1)
                     {
-                        _boomioe(specialdieFx[j], pos + tempV);
+                        setBoomFx(specialdieFx[j], pos + tempV);
                     }
                     if (startbox.X >= 0 && j == 3)
                     {
-                        _boomioe(specialdieFx[j], pos + tempV);
+                        setBoomFx(specialdieFx[j], pos + tempV);
                     }
                     if (startbox.X + 1 < mapw && j == 5)
                     {
-                        _boomioe(specialdieFx[j], pos + tempV);
+                        setBoomFx(specialdieFx[j], pos + tempV);
                     }
                 }
             }
@@ -1477,7 +1477,7 @@ public class BoxManager
     float scroll_time = 0.5f;
 
     public bool isScrolling;
-    private float maxMoveY = 2f;
+    private float maxMoveTime = 2f;
     /// <summary>
     /// 读表并生成无尽数据
     /// </summary>
@@ -1668,7 +1668,7 @@ public class BoxManager
         endless_lv++;
         GetLvInfo(endless_lv);
         
-        TimerEvent time0 = Timer.DelayCallBack(maxMoveY,delegate(object[] args)
+        TimerEvent time0 = Timer.DelayCallBack(maxMoveTime,delegate(object[] args)
         {
             ScrollNow(new_back_data, new_box_data, new_front_data, new_w, new_h);
             return;
