@@ -97,8 +97,7 @@ public class BoxManager
     public int GetRandBoxID()
     {
         int rand = UnityEngine.Random.Range(0, lvinfo.m_colorLimitBaseList.Count);
-        int id = lvinfo.m_colorLimitBaseList[rand];
-        return id;
+        return lvinfo.m_colorLimitBaseList[rand];
     }
     /// <summary>
     /// 用与创建的box是否含有表情
@@ -552,7 +551,7 @@ public class BoxManager
         int num = boxs.Count;
         for (int i = 0; i < num; i++)
         {
-            Game.BoxData virbox = (Game.BoxData)boxs[i];
+            Game.BoxData virbox = boxs[i];
             Box box = CreateBox(virbox, onclickpoint);
             temp.Add(box);
         }
@@ -564,8 +563,7 @@ public class BoxManager
     /// <param name="box"></param>
     public Box CreateBoxOnClickPoint(Game.BoxData box)
     {
-        Box go = CreateBox(box, true);
-        return go;
+        return CreateBox(box, true);
     }
     /// <summary>
     /// 点击声场块的处理
@@ -573,8 +571,7 @@ public class BoxManager
     /// <param name="boxs"></param>
     public List<Box> CreateBoxOnClickPoint(List<Game.BoxData> boxs)
     {
-        List<Box> list = CreateBox(boxs, true);
-        return list;
+        return CreateBox(boxs, true);
     }
     /// <summary>
     /// 广告块相关表现
@@ -1603,7 +1600,6 @@ public class BoxManager
     /// <returns></returns>
     private Box CreateScrollBox(Game.BoxData box, int x, Box.Layer bl, bool havebg = false)
     {
-        Box o_box = null;
         Game.BoxData g_box = null;
         if (box != null && bl == Box.Layer.back)
         {
@@ -1657,9 +1653,7 @@ public class BoxManager
             g_box.SetData(30005);
         }
 
-        o_box = CreateBox(g_box, -GetBottomBox().Height * (maph + 1), bl);
-
-        return o_box;
+        return CreateBox(g_box, -GetBottomBox().Height * (maph + 1), bl);
     }
 
     public void ScrollBox()
