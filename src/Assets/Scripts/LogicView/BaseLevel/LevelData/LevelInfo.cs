@@ -120,8 +120,7 @@ public class LevelInfo
     /// <summary> 通过关卡ID取得LevelInfo </summary>
     public static LevelInfo GetLevelDataFromID(int levelID)
     {
-        TextAsset levelTxt = GetLevelText(levelID);
-        return GetLevelDataFromTxt(levelTxt);
+        return GetLevelDataFromTxt(GetLevelText(levelID));
     }
 
     public static int GetAllNormalMapNum()
