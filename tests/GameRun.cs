@@ -36,6 +36,7 @@ public class GameRun : IDisposable
         foreach (var f in s_statics) f.Key.SetValue(null, f.Value);
         PlayerModel p = PlayerModel.GetInstence();
         p.isopenshop = p.isopenegg = p.isopengameui = p.isopenfirstcharge = false;
+        BoxManager.GetInstance().lvinfo = null;     // the last level played: a Halloween one sends the map to HallowmasWindow
     }
 
     /// <summary>Quit and start again on the same save, as a new process would.</summary>
