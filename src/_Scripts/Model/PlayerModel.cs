@@ -541,11 +541,11 @@ public class PlayerModel
 
         if (hero.heal_rev_time != -1)
         {
-            int time_rem = GetTimeStap() - hero.heal_rev_time;
+            int time_passed = GetTimeStap() - hero.heal_rev_time;
 
-            if (time_rem > 0)
+            if (time_passed > 0)
             {
-                int get_health = (int)(Mathf.Floor(time_rem / hero.healthpower_rev_time));
+                int get_health = (int)(Mathf.Floor(time_passed / hero.healthpower_rev_time));
 
                 int get_health_power = hero.healthpower + get_health;
 
@@ -751,9 +751,9 @@ public class PlayerModel
         if (hero.heal_rev_time != -1)
         {
 
-            int time_rem = GetTimeStap() - hero.heal_rev_time;
+            int time_passed = GetTimeStap() - hero.heal_rev_time;
 
-            int get_health = (int)(Mathf.Floor(time_rem / hero.healthpower_rev_time));
+            int get_health = (int)(Mathf.Floor(time_passed / hero.healthpower_rev_time));
 
             if (get_health > 0)
             {
@@ -1623,7 +1623,7 @@ public class PlayerModel
         ret.item_num = 0;
 
         SingleData s = this.GetDragonSoulData().GetLineFromKey(line_id);
-        int soul_num = RandomService.GetRand(1, 10001);
+        int rand = RandomService.GetRand(1, 10001);
 
         int rate_do = 0;
         for (int i_do = 1; i_do < 21; i_do++)
@@ -1634,7 +1634,7 @@ public class PlayerModel
             }
 
             rate_do = rate_do + s.GetInt("itemrat_" + i_do);
-            if (soul_num <= rate_do)
+            if (rand <= rate_do)
             {
                 ret.item_id = s.GetInt("item_" + i_do);
                 ret.item_num = s.GetInt("itemnum_" + i_do);
