@@ -66,7 +66,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void Job05_PlayLevel_PopsGroupsAndCountsDownStepsAndTargets()
+    public void PlayLevel_PopsGroupsAndCountsDownStepsAndTargets()
     {
         using (Level(1))
         {
@@ -99,7 +99,7 @@ public class BoardTests
     }
 
     [Fact]
-    public void Job06_SpecialBoxes_GroupOfSevenMergesIntoASquareBomb()
+    public void SpecialBoxes_GroupOfSevenMergesIntoASquareBomb()
     {
         using (Level(1))
         {

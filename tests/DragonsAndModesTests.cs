@@ -54,7 +54,7 @@ public class DragonsAndModesTests
     }
 
     [Fact]
-    public void Job19_DragonDen_ListsSelectsFightsAndRises()
+    public void DragonDen_ListsSelectsFightsAndRises()
     {
         using (new GameRun(1, start: false))
         {
@@ -122,7 +122,7 @@ public class DragonsAndModesTests
     }
 
     [Fact]
-    public void Job21_Endless_StartsAt5001AndScrollsStagesUntilTheLast()
+    public void Endless_StartsAt5001AndScrollsStagesUntilTheLast()
     {
         using (new GameRun(3, start: false))
         {
@@ -213,7 +213,7 @@ public class DragonsAndModesTests
     }
 
     [Fact]
-    public void Job22_Halloween_CountsPagesAndEnteringCostsAPumpkin()
+    public void Halloween_CountsPagesAndEnteringCostsAPumpkin()
     {
         using (new GameRun(1, start: false))
         {
@@ -286,7 +286,7 @@ public class DragonsAndModesTests
     }
 
     [Fact]
-    public void Job23_Achievements_ReachedRaisesRedPointAndIsClaimedOnce()
+    public void Achievements_ReachedRaisesRedPointAndIsClaimedOnce()
     {
         using (new GameRun(1, start: false))
         {

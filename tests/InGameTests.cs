@@ -60,7 +60,7 @@ public class InGameTests
     static void ToLost() { PopUntil(() => UIManager.GetUI<LostWindow>() != null, AnyGroup); }
 
     [Fact]
-    public void Job07_UseItem_RowBombCountAndShop()
+    public void UseItem_RowBombCountAndShop()
     {
         using (new GameRun(1, false))
         {
@@ -88,7 +88,7 @@ public class InGameTests
     }
 
     [Fact]
-    public void Job08_DragonSkill_PowerFromEggsThenSkillElseFails()
+    public void DragonSkill_PowerFromEggsThenSkillElseFails()
     {
         using (new GameRun(1, false))
         {
@@ -113,7 +113,7 @@ public class InGameTests
     }
 
     [Fact]
-    public void Job09_WinLevel_BonusGiftStarsAndNextLevel()
+    public void WinLevel_BonusGiftStarsAndNextLevel()
     {
         using (new GameRun(1, false))
         {
@@ -134,7 +134,7 @@ public class InGameTests
     }
 
     [Fact]
-    public void Job10_LoseLevel_TargetsLeftSkipUnpaidRetryCostsHealth()
+    public void LoseLevel_TargetsLeftSkipUnpaidRetryCostsHealth()
     {
         using (new GameRun(1, false))
         {
@@ -157,7 +157,7 @@ public class InGameTests
     }
 
     [Fact]
-    public void Job11_Pause_TogglesStopsTimeCloseResumesPlayAgainExit()
+    public void Pause_TogglesStopsTimeCloseResumesPlayAgainExit()
     {
         using (new GameRun(1, false))
         {
@@ -199,7 +199,7 @@ public class InGameTests
     }
 
     [Fact]
-    public void Job24_Guide_MaskAndSpecialImageUntilStepDone()
+    public void Guide_MaskAndSpecialImageUntilStepDone()
     {
         using (new GameRun(1, false))
         {

@@ -25,7 +25,7 @@ public class MapAndMenuTests
     }
 
     [Fact]
-    public void Job02_LogIn_SavesAccountOrGuestIdReadBackAfterRestart()
+    public void LogIn_SavesAccountOrGuestIdReadBackAfterRestart()
     {
         using (new GameRun())
         {
@@ -51,7 +51,7 @@ public class MapAndMenuTests
     }
 
     [Fact]
-    public void Job03_LevelMap_NumbersStarsOpenLevelsAndClick()
+    public void LevelMap_NumbersStarsOpenLevelsAndClick()
     {
         using (new GameRun(1, start: false))
         {
@@ -84,7 +84,7 @@ public class MapAndMenuTests
     }
 
     [Fact]
-    public void Job04_LevelInformation_ShowsTheLevelAndStartsIt()
+    public void LevelInformation_ShowsTheLevelAndStartsIt()
     {
         using (new GameRun(1, start: false))
         {
@@ -111,7 +111,7 @@ public class MapAndMenuTests
     }
 
     [Fact]
-    public void Job12_Settings_VolumesChangeSaveOnCloseAndReadBack_ExitQuits()
+    public void Settings_VolumesChangeSaveOnCloseAndReadBack_ExitQuits()
     {
         using (new GameRun())
         {
@@ -146,7 +146,7 @@ public class MapAndMenuTests
     }
 
     [Fact]
-    public void Job13_ShopBar_ShowsValues_HealthComesBackOverTime()
+    public void ShopBar_ShowsValues_HealthComesBackOverTime()
     {
         using (new GameRun(1, start: false))
         {
@@ -168,7 +168,7 @@ public class MapAndMenuTests
     }
 
     [Fact]
-    public void Job15_Alerts_TextsCallbacksBuyOptionsAndTimedClose()
+    public void Alerts_TextsCallbacksBuyOptionsAndTimedClose()
     {
         using (new GameRun())
         {
@@ -196,7 +196,7 @@ public class MapAndMenuTests
     }
 
     [Fact]
-    public void Job26_Sound_MusicAndEffectsAtTheSetVolumes_MusicFadesDownAndUp()
+    public void Sound_MusicAndEffectsAtTheSetVolumes_MusicFadesDownAndUp()
     {
         using (new GameRun(1, start: false))
         {
@@ -226,7 +226,7 @@ public class MapAndMenuTests
     }
 
     [Fact]
-    public void Job27_Loading_ShowsEffectsProgressThenTheLevelOpens()
+    public void Loading_ShowsEffectsProgressThenTheLevelOpens()
     {
         using (new GameRun())
         {

@@ -33,7 +33,7 @@ public class ShopAndRewardTests
     }
 
     [Fact]
-    public void Job14_Shop_TabRowsDiamondBuyCashRowRating()
+    public void Shop_TabRowsDiamondBuyCashRowRating()
     {
         using (Run())
         {
@@ -56,7 +56,7 @@ public class ShopAndRewardTests
     }
 
     [Fact]
-    public void Job16_GiftPackages_ItemsPriceBuyUnpaid()
+    public void GiftPackages_ItemsPriceBuyUnpaid()
     {
         using (Run())
         {
@@ -81,7 +81,7 @@ public class ShopAndRewardTests
     }
 
     [Fact]
-    public void Job17_ItemPopups_IconCountDragonModelClose()
+    public void ItemPopups_IconCountDragonModelClose()
     {
         using (Run())
         {
@@ -116,7 +116,7 @@ public class ShopAndRewardTests
     }
 
     [Fact]
-    public void Job18_SignIn_DayItemGivenRedPointClears()
+    public void SignIn_DayItemGivenRedPointClears()
     {
         using (Run())
         {
@@ -131,7 +131,7 @@ public class ShopAndRewardTests
     }
 
     [Fact]
-    public void Job20_DragonEgg_OpenCostsSoulFirstIs201AdOpenCountsDown()
+    public void DragonEgg_OpenCostsSoulFirstIs201AdOpenCountsDown()
     {
         using (Run())
         {
@@ -154,7 +154,7 @@ public class ShopAndRewardTests
     }
 
     [Fact]
-    public void Job25_RewardAds_RewardsCooldownsDailyCounts()
+    public void RewardAds_RewardsCooldownsDailyCounts()
     {
         using (Run())
         {

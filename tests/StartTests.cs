@@ -8,7 +8,7 @@ using Xunit;
 public class StartTests
 {
     [Fact]
-    public void Job01_Start_ShowsNoticeThenLoginWithVersion()
+    public void Start_ShowsNoticeThenLoginWithVersion()
     {
         using (new GameRun())
         {
