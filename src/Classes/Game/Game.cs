@@ -784,7 +784,7 @@ public class Game
         GlobalEvent.DispatchEvent(GameStatus.GameEvents.event_4_need_break_cubes);
     }
 
-    public void dv_max_click(int count)
+    public void Revive_max_click(int count)
     {
         GameStatus.isGameing = true;
         Players_max_click = 5;
@@ -796,7 +796,7 @@ public class Game
         GlobalEvent.DispatchEvent(GameStatus.GameEvents.event_4_step);
     }
 
-    public void dv_max_time(int count)
+    public void Revive_max_time(int count)
     {
         GameStatus.isGameing = true;
         game_print("Add_max_time  -----");
@@ -809,7 +809,7 @@ public class Game
         is_clear = false;
         add_timer();
         PlayAudio.PlayTimeBg();
-        Debug.Log("dv_max_time Play________BG sound!");
+        Debug.Log("Revive_max_time Play________BG sound!");
         GlobalEvent.DispatchEvent(GameStatus.GameEvents.event_4_level_time_change);
     }
 

@@ -1037,13 +1037,13 @@ public class PlayerModel
         else if (i_obj.m_func == 101)
         {
 
-            Game.GetInstence().dv_max_click(i_obj.m_func_info * num);
+            Game.GetInstence().Revive_max_click(i_obj.m_func_info * num);
             NotiItem(item_id);
             return true;
         }
         else if (i_obj.m_func == 102)
         {
-            Game.GetInstence().dv_max_time(i_obj.m_func_info * num);
+            Game.GetInstence().Revive_max_time(i_obj.m_func_info * num);
             NotiItem(item_id);
             return true;
         }
@@ -1150,13 +1150,13 @@ public class PlayerModel
         }
         else if (i_obj.m_func == 101)
         {
-            Game.GetInstence().dv_max_click(i_obj.m_func_info * num);
+            Game.GetInstence().Revive_max_click(i_obj.m_func_info * num);
 
             return true;
         }
         else if (i_obj.m_func == 102)
         {
-            Game.GetInstence().dv_max_time(i_obj.m_func_info * num);
+            Game.GetInstence().Revive_max_time(i_obj.m_func_info * num);
             return true;
         }
         else if (i_obj.m_type == 2)
@@ -1435,13 +1435,13 @@ public class PlayerModel
             {
                 SendDataEvent("AdsAddStep", Game.GetInstence().now_lv);
                 GlobalEvent.DispatchEvent(GameStatus.GameEvents.event_4_ADS_step);
-                Game.GetInstence().dv_max_click(5);
+                Game.GetInstence().Revive_max_click(5);
             }
             else if (Game.GetInstence().Players_max_type == LIMIT.TIME)
             {
                 SendDataEvent("AdsAddTime", Game.GetInstence().now_lv);
                 GlobalEvent.DispatchEvent(GameStatus.GameEvents.event_4_ADS_step);
-                Game.GetInstence().dv_max_time(10);
+                Game.GetInstence().Revive_max_time(10);
             }
         }
     }
